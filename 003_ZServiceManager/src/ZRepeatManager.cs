@@ -37,8 +37,9 @@ namespace ZService.Manager
             ZRepeatManager man = new ZRepeatManager();
             if (scriptNumber > -1)
             {
-                // Repeats are matched by drug code, so every script for that patient and drug is
-                // included, not only the one named.
+                // Repeats are matched by drug code, so every live script of that patient and drug
+                // is included, not only the one named; as on the database path, repeat-filled and
+                // Reg24 scripts are left out.
                 var script = ZScriptManager.GetScript(serviceURL, token, scriptNumber);
                 string drugCode = CommUtils.ToZ(script, "SDRUGCODE");
 
@@ -47,6 +48,7 @@ namespace ZService.Manager
                 {
                     foreach (DataRow row in tb.Rows)
                     {
+                        if (CommUtils.ToZ(row, "IsRepeatFilled") == bool.TrueString || CommUtils.ToZ(row, "IsReg24") == bool.TrueString) continue;
                         Repeat rpt = man.PopRepeat(row);
                         man.Repeats.Add(rpt);
                     }

@@ -568,10 +568,10 @@ namespace ZService.Manager
                     if (retScript == null)
                         return barcode;
 
-                    // Unlike the database path, API barcodes are joined with dashes, deduplicated
-                    // and taken only from the first stock item returned.
+                    // Joined with commas like the database path, deduplicated and taken only from
+                    // the first stock item returned.
                     var apns = retScript.Apns.Where(x => !string.IsNullOrEmpty(x.Apn)).Select(x => (x.Apn)).Distinct();
-                    barcode = string.Join("-", apns);
+                    barcode = string.Join(",", apns);
                 }
 
                 return barcode;
@@ -656,7 +656,7 @@ left join GenericCategories g on s.GenericCategoryID = g.GenericCategoryID ";
                 row["SQTY"] = script.Quantity;
                 row["SPATNO"] = script.PatientNo;
                 row["SORIGRXNO"] = script.OriginalScriptNo;
-                row["SMAXDISP"] = script.IsDeferred ? script.RepeatNo + 1 : script.RepeatNo;
+                row["SMAXDISP"] = script.IsDeferred ? script.Repeats + 1 : script.Repeats;
                 row["SDISPNO"] = script.TimesDispensed;
                 row["AUSTR"] = string.Empty;
                 row["Strength"] = string.Empty;
