@@ -35,7 +35,8 @@ namespace dispenseSolreniaNXTService
                 {
                     // drcode must parse as a 64-bit integer; "abc" or an empty string throws
                     // inside the try, so the caller gets null instead of an exception.
-                    var doctor = ppm.FREDNXT_DOCTORs.Where(x => x.Id == Convert.ToInt64(drcode)).FirstOrDefault();
+                    long id = Convert.ToInt64(drcode);
+                    var doctor = ppm.FREDNXT_DOCTORs.Where(x => x.Id == id).FirstOrDefault();
                     if (doctor != null)
                     {
                         DataRow r = tb.NewRow();
