@@ -36,6 +36,11 @@ namespace Castle.ActiveRecord
             {
                 return call(session, instance);
             }
+            catch (NotFoundException)
+            {
+                holder.FailSession(session);
+                throw;
+            }
             catch (Exception ex)
             {
                 holder.FailSession(session);

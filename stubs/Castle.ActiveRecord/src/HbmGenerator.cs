@@ -128,6 +128,8 @@ namespace Castle.ActiveRecord
             XElement bag = new XElement(Ns + "bag",
                 new XAttribute("name", p.Name),
                 new XAttribute("lazy", lazy ? "true" : "false"));
+            if (!p.PropertyType.IsGenericType)
+                bag.Add(new XAttribute("collection-type", TypeName(typeof(ListCollectionType))));
             return bag;
         }
 
