@@ -355,7 +355,7 @@ namespace NorviDor.DatabaseModels {
                 else
                 {
                     // Zdispense: 1, doctor prescriber type, not the real doctor code.
-                    if(dispensingSystem == DispensingSystem.ZDispense)
+                    if(dispensingSystem == DispensingSystem.Z)
                     {
                         // ZDispense may put the prescriber type where the code is expected, so
                         // DRPRESCTYP and then DOCTORID are tried as codes.

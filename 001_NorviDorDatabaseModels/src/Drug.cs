@@ -1360,7 +1360,7 @@ namespace NorviDor.DatabaseModels
             {
                 // For RALDEREX and QUICKPHARM imports the register-number lookup is skipped and
                 // matching goes straight to the foreign code mapping.
-                if (DispensingSystem == Common.DispensingSystem.RALDEREX || DispensingSystem == Common.DispensingSystem.QUICKPHARM)
+                if (DispensingSystem == Common.DispensingSystem.Ralderex || DispensingSystem == Common.DispensingSystem.QUICKPHARM)
                 {
                     // do nothing
                 } 

@@ -2080,9 +2080,9 @@ namespace NorviDor.DatabaseModels
         /// <returns></returns>
         internal Common.FoilPackStatus GetPackStatus(DateTime today, string packType, ref DateTime lastPackedDate, ref User packer)
         {
-            // NOT_YET_PACKED is returned only when an exception is caught. Otherwise the status is
+            // NotPacked is returned only when an exception is caught. Otherwise the status is
             // worked out from the counts below.
-            Common.FoilPackStatus result = Common.FoilPackStatus.NOT_YET_PACKED;
+            Common.FoilPackStatus result = Common.FoilPackStatus.NotPacked;
             try
             {
                 int _packed = 0;
@@ -2141,21 +2141,21 @@ namespace NorviDor.DatabaseModels
                     }
                 }
 
-                // Example counts: 3 packed and 0 not packed give PACKED; 2 and 1 give PARTIALLY; 0
-                // and 0 give NEW. 0 packed with some not packed matches no branch and stays
-                // NOT_YET_PACKED.
+                // Example counts: 3 packed and 0 not packed give FullPacked; 2 and 1 give PartiallyPacked; 0
+                // and 0 give EmptyFoil. 0 packed with some not packed matches no branch and stays
+                // NotPacked.
                 if (_NOTpacked == 0 && _packed > 0)
-                    result = Common.FoilPackStatus.PACKED;
+                    result = Common.FoilPackStatus.FullPacked;
                 else if (_NOTpacked > 0 && _packed > 0)
-                    result = Common.FoilPackStatus.PARTIALLY;
+                    result = Common.FoilPackStatus.PartiallyPacked;
                 else if (_NOTpacked == 0 && _packed == 0)
-                    result = Common.FoilPackStatus.NEW;
+                    result = Common.FoilPackStatus.EmptyFoil;
 
             }
             catch (Exception ex)
             {
                 // Errors are logged and swallowed, so a failed lookup shows up to callers as
-                // NOT_YET_PACKED, and the ref values may be only partly updated.
+                // NotPacked, and the ref values may be only partly updated.
                 logger.Error(ex);
             }
 
@@ -2169,7 +2169,7 @@ namespace NorviDor.DatabaseModels
         internal Common.FoilPackStatus GetPackStatusForMypak(DateTime today,
                                                              string packType, ref User packer)
         {
-            Common.FoilPackStatus result = Common.FoilPackStatus.NOT_YET_PACKED;
+            Common.FoilPackStatus result = Common.FoilPackStatus.NotPacked;
             try
             {
                 int _packed = 0;
@@ -2228,11 +2228,11 @@ namespace NorviDor.DatabaseModels
                 }
 
                 if (_NOTpacked == 0 && _packed > 0)
-                    result = Common.FoilPackStatus.PACKED;
+                    result = Common.FoilPackStatus.FullPacked;
                 else if (_NOTpacked > 0 && _packed > 0)
-                    result = Common.FoilPackStatus.PARTIALLY;
+                    result = Common.FoilPackStatus.PartiallyPacked;
                 else if (_NOTpacked == 0 && _packed == 0)
-                    result = Common.FoilPackStatus.NEW;
+                    result = Common.FoilPackStatus.EmptyFoil;
 
             }
             catch (Exception ex)

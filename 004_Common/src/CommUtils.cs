@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using Newtonsoft.Json;
 
 namespace Common
 {
@@ -76,6 +77,33 @@ namespace Common
             if (double.TryParse(ToZ(value).Trim(), out double result))
                 return result;
             return 0;
+        }
+
+        public static string ConvertPPPConfigToJson(PPPConfig config)
+        {
+            return JsonConvert.SerializeObject(config);
+        }
+
+        /// <summary>
+        /// Empty text gives null, so that the caller can start from default settings.
+        /// </summary>
+        public static PPPConfig ConvertJsonToPPPConfig(string json)
+        {
+            if (string.IsNullOrEmpty(json))
+                return null;
+            return JsonConvert.DeserializeObject<PPPConfig>(json);
+        }
+
+        public static string ConvertDoseAidConfigToJson(DoseAidConfig config)
+        {
+            return JsonConvert.SerializeObject(config);
+        }
+
+        public static DoseAidConfig ConvertJsonToDoseAidConfig(string json)
+        {
+            if (string.IsNullOrEmpty(json))
+                return null;
+            return JsonConvert.DeserializeObject<DoseAidConfig>(json);
         }
     }
 }

@@ -45,6 +45,9 @@ namespace Common
         CorumClear = 11,
         DispenseWorks = 12,
         SolreniaDispensePlus = 13,
+        VIPCare = 14,
+        QUICKPHARM = 15,
+        NOROD_FULLMANUAL = 16,
     }
 
     /// <summary>

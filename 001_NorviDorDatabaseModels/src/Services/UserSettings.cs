@@ -127,7 +127,7 @@ namespace NorviDor.DatabaseModels.Services
         {
             get
             {
-                return DispensingSystem == DispensingSystem.Lots || DispensingSystem == DispensingSystem.VIPCare;
+                return DispensingSystem == DispensingSystem.Lots_MSAccess || DispensingSystem == DispensingSystem.Lots_SQL || DispensingSystem == DispensingSystem.VIPCare;
             }
         }
 
@@ -1309,7 +1309,7 @@ namespace NorviDor.DatabaseModels.Services
         private void LoadMyScriptSetting()
         {
 
-            if(PPPConfiguration.DispensingSystem == DispensingSystem.LotsMed)
+            if(PPPConfiguration.DispensingSystem == DispensingSystem.MyScript)
             {
                 String myscript_file = Path.Combine(fpath, "MyScript.txt");
                 if(File.Exists(myscript_file))

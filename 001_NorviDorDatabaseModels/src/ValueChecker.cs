@@ -1,0 +1,4 @@
+// Drug.cs imports this namespace; nothing of it is used.
+namespace ValueChecker
+{
+}
