@@ -9,6 +9,7 @@ namespace NorviDor.DatabaseModels
     /// <summary>
     /// Drug entry from the MIMS reference catalogue.
     /// </summary>
+    [ActiveRecord]
     public class MIMSDrug : ActiveRecordBase
     {
         private int id;
