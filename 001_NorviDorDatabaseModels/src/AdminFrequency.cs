@@ -4,7 +4,7 @@ namespace NorviDor.DatabaseModels
 {
     /// <summary>
     /// Administration frequencies of a prescription. Prescription.Freq stores the frequency's
-    /// name; an empty or unknown value is NOT_SET, which like NA and DAILY means every day.
+    /// name; an empty, numeric or unknown value is NOT_SET, which like NA and DAILY means every day.
     /// </summary>
     public static class AdminFrequency
     {
@@ -40,7 +40,7 @@ namespace NorviDor.DatabaseModels
         public static Frequency GetFrequency(string freq)
         {
             Frequency f;
-            if (string.IsNullOrWhiteSpace(freq) || !Enum.TryParse(freq.Trim(), true, out f) || !Enum.IsDefined(typeof(Frequency), f))
+            if (string.IsNullOrWhiteSpace(freq) || !char.IsLetter(freq.Trim()[0]) || !Enum.TryParse(freq.Trim(), true, out f) || !Enum.IsDefined(typeof(Frequency), f))
                 return Frequency.NOT_SET;
             return f;
         }
