@@ -16,8 +16,7 @@ namespace WelteNex.Manager
 
 
         /// <summary>
-        /// Searches PRESCRIBERS from seqnumb = drcode with only a begin key. The first record
-        /// returned is used. Returns null when there is none.
+        /// Searches PRESCRIBERS for seqnumb = drcode. Returns null when there is none.
         /// </summary>
         public static DataRow GetDoctorNew(LegacyDataAccessServiceClient ralderexConn, string drcode)
         {
@@ -35,6 +34,7 @@ namespace WelteNex.Manager
                 BeginKeyFields = new Field[] { 
                     new Field { Name = "seqnumb", Value = drcode }  }
             };
+            findReq.EndKeyFields = findReq.BeginKeyFields;
             findResp = ralderexConn.LegacyFindRecords(findReq);
 
             // A null Records array counts as no match; no row is added and null is returned.
@@ -107,6 +107,7 @@ namespace WelteNex.Manager
                     new Field { Name = "type", Value = "2" }, 
                     new Field { Name = "seqnumb", Value = drcode }  }
             };
+            findReq.EndKeyFields = findReq.BeginKeyFields;
             findResp = ralderexConn.LegacyFindRecords(findReq);
 
             if (findResp.Records != null)

@@ -30,6 +30,7 @@ namespace WelteNex.Manager
                                   }
                 };
 
+                req.EndKeyFields = req.BeginKeyFields;
                 var resp = ralderexConn.LegacyFindRecords(req);
 
                 if (resp.Records != null)

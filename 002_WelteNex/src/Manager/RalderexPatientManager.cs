@@ -88,7 +88,7 @@ namespace WelteNex.Manager
                     // Takes the highest Fields[1] value in the page plus one as the next start.
                     // This expects Fields[1] to be a numeric cust_code; int.Parse throws
                     // otherwise.
-                    starIndex = int.Parse(resp.Records.Max(x => x.Fields[1].Value)) + 1;
+                    starIndex = resp.Records.Max(x => int.Parse(x.Fields[1].Value)) + 1;
                     if (resp.Records != null)
                     {
                         foreach (var record in resp.Records)
@@ -182,7 +182,7 @@ namespace WelteNex.Manager
 
                 if (resp.Records.Any())
                 {
-                    starIndex = int.Parse(resp.Records.Max(x => x.Fields[1].Value)) + 1;
+                    starIndex = resp.Records.Max(x => int.Parse(x.Fields[1].Value)) + 1;
                 }
                 else
                 {
@@ -254,7 +254,7 @@ namespace WelteNex.Manager
 
                 if (resp.Records.Any())
                 {
-                    starIndex = int.Parse(resp.Records.Max(x => x.Fields[1].Value)) + 1;
+                    starIndex = resp.Records.Max(x => int.Parse(x.Fields[1].Value)) + 1;
                 }
                 else
                 {
@@ -461,6 +461,7 @@ namespace WelteNex.Manager
                                   }
             };
 
+            req.EndKeyFields = req.BeginKeyFields;
             var resp = ralderexConn.LegacyFindRecords(req);
             if (resp.Records != null)
             {
@@ -504,6 +505,7 @@ namespace WelteNex.Manager
                                   }
             };
 
+            req.EndKeyFields = req.BeginKeyFields;
             var resp = ralderexConn.LegacyFindRecords(req);
 
             string ihiNumber = string.Empty;

@@ -183,6 +183,7 @@ namespace WelteNex.Manager
                                                                       }
                                              };
 
+                findRecordsRequest.EndKeyFields = findRecordsRequest.BeginKeyFields;
                 var result = ralderexConn.LegacyFindRecords(findRecordsRequest);
                 if (result.Records != null)
                 {
@@ -227,6 +228,7 @@ namespace WelteNex.Manager
                                          }
                 };
 
+                findRecordsRequest.EndKeyFields = findRecordsRequest.BeginKeyFields;
                 var result = ralderexConn.LegacyFindRecords(findRecordsRequest);
                 if (result.Records != null)
                 {
@@ -251,6 +253,8 @@ namespace WelteNex.Manager
         /// </summary>
         private static void addToDataRow(DataTable tb, RalderexScript script)
         {
+            if (script == null)
+                return;
             var row = tb.NewRow();
             row["SDRUGCODE"] = script.DrugCode;
             row["SSIGS"] = script.Direction1;
@@ -267,9 +271,8 @@ namespace WelteNex.Manager
         }
 
         /// <summary>
-        /// A record with an empty status or namekey2 returns a blank script, and the callers still
-        /// add it as a row of default values. If a conversion throws, the script is returned with
-        /// only the fields set before the failure.
+        /// A record with an empty status or namekey2 returns null and gives no row. If a conversion
+        /// throws, the script is returned with only the fields set before the failure.
         /// </summary>
         private static RalderexScript populateScript(LegacyDataAccessServiceClient ralderexConn, string ralderexBusinessCode, Record record)
         {
@@ -281,11 +284,11 @@ namespace WelteNex.Manager
             {
                 var status = record.ToZ("status");
                 if (status.Length == 0)
-                    return script;
+                    return null;
                 
                 var drugCode = record.ToZ("namekey2");
                 if (drugCode.Length == 0)
-                    return script;
+                    return null;
 
                 var notes_01 = record.ToZ("notes_01");
                 var notes_02 = record.ToZ("notes_02");
