@@ -108,9 +108,9 @@ namespace NewWelteNex.Manager
             // to today only.
             ScriptOnDemandHelper.TryGetLastMaxDays(filters, out lastMaxDays);
 
-            var dateTo = DateTime.Now.Date;
-            // Both ends are truncated to midnight, so with 7 days on the 10th the range is the 3rd
-            // 00:00 to the 10th 00:00.
+            var dateTo = DateTime.Now.AddDays(1).Date;
+            // Both ends are midnights, so with 7 days on the 10th the range is the 3rd 00:00 to the
+            // 11th 00:00, today included.
             var dateFrom = DateTime.Now.AddDays(-lastMaxDays).Date;
 
             // Customer codes are searched 500 at a time, and the script codes each batch returns
