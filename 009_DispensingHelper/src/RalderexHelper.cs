@@ -27,7 +27,7 @@ namespace Dispensing.Helper
 
                     RalderexDrug drug = FindDrug(ralderexConn, ralderexBusinessCode, conn, drugCode);
                     // Unlike the overload that uses only the service URL, this one does not drop
-                    // rows. A null drug makes AddDrugToRow throw and stops the rest of the loop.
+                    // rows; a row whose drug is not found is left as it is.
                     AddDrugToRow(r, drug);
                 }
             }
@@ -148,10 +148,12 @@ namespace Dispensing.Helper
         }
 
         /// <summary>
-        /// The drug must be non-null. Every target column must already exist in the row's table.
+        /// A null drug leaves the row as it is. Every target column must already exist in the row's table.
         /// </summary>
         private static void AddDrugToRow(DataRow r, RalderexDrug drug)
         {
+            if (drug == null) return;
+
             // SDRUGCODE is overwritten with the code the lookup returned, which may differ from
             // the code used to look it up.
             r["SDRUGCODE"] = drug.Code;
