@@ -80,17 +80,17 @@ namespace Backend.Tests.WelteNex
         [Fact]
         public void W4_DrugsWithFormAndGeneric()
         {
-            var panamax = RalderexDrugManager.GetDrug(fx.Client, Pharmacy, "100");
+            var paramol = RalderexDrugManager.GetDrug(fx.Client, Pharmacy, "100");
             Assert.Equal(new[] { "8254", "PARACETAMOL 500MG", "TABLET", "4", "AUST R 12345" },
-                new[] { panamax.Code, panamax.AltName, panamax.Form, panamax.Schedule, panamax.AUSTR });
-            Assert.Equal(100, panamax.PackSize);
+                new[] { paramol.Code, paramol.AltName, paramol.Form, paramol.Schedule, paramol.AUSTR });
+            Assert.Equal(100, paramol.PackSize);
 
             // No PRODUCT7 entry gives a "Z" code; no generic gives no alternative name.
             var amoxil = RalderexDrugManager.GetDrug(fx.Client, Pharmacy, "200");
             Assert.Equal(new[] { "Z200", "", "CAPSULE", "" }, new[] { amoxil.Code, amoxil.AltName, amoxil.Form, amoxil.Schedule });
 
             var row = RalderexDrugManager.GetDrugDataRow(fx.Client, Pharmacy, "300");
-            Assert.Equal(new[] { "2011", "LIPEX 20MG TAB", "SIMVASTATIN" }, new[] { row["SDRUGCODE"], row["SDRUGDESC"], row["SALTDESC"] });
+            Assert.Equal(new[] { "2011", "SIMVATAB 20MG TAB", "SIMVASTATIN" }, new[] { row["SDRUGCODE"], row["SDRUGDESC"], row["SALTDESC"] });
             Assert.Null(RalderexDrugManager.GetDrug(fx.Client, Pharmacy, "999"));
         }
 
