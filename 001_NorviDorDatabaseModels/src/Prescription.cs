@@ -1630,7 +1630,9 @@ namespace NorviDor.DatabaseModels
         {
             // Only .00, .5/.50, .25, .75 and .33 become glyphs. Any other fraction keeps its
             // decimal digits.
-            return Utils.ToZ(d)
+            string s = Utils.ToZ(d);
+            if (!System.Text.RegularExpressions.Regex.IsMatch(s, @"\.(00|50?|25|75|33)$")) return s;
+            return s
                 .Replace(".00", "")
                 .Replace(".50", "½")
                 .Replace(".5", "½")
@@ -2809,9 +2811,8 @@ left join drug on drug.code = pre.drugcode where (select count(*) from drug wher
             for(int k = 0; k < days; k++)
             {
                 // The course start is read with .Value, so for non-daily frequencies
-                // ShortcourseStart must be set, or this throws. This line always passes FreqXDate,
-                // even for EVERY_X_WEEKS.
-                WeekdaySwitch w = new WeekdaySwitch(packStartDate.Date.AddDays(k), this.ShortcourseStart.Value, AdminFrequency.GetFrequency(this.freq), this.FreqXDate);
+                // ShortcourseStart must be set, or this throws.
+                WeekdaySwitch w = new WeekdaySwitch(packStartDate.Date.AddDays(k), this.ShortcourseStart.Value, AdminFrequency.GetFrequency(this.freq), Frequency == AdminFrequency.Frequency.EVERY_X_WEEKS ? FreqXWeek : FreqXDate);
                 if (AdminFrequency.GetFrequency(freq) == AdminFrequency.Frequency.ON_AND_OFF_DAYS)
                 {
                     w.ONDays = this.ONDays.HasValue ? this.ONDays.Value : 0;
@@ -3469,7 +3470,7 @@ left join drug on drug.code = pre.drugcode where (select count(*) from drug wher
                 for (int i = 0; i < 366; i++)
                 {
                     DateTime dt = newStartDate.AddDays(i);
-                    WeekdaySwitch w = new WeekdaySwitch(newStartDate.AddDays(i), this.ShortcourseStart.Value, Frequency, FreqXDate);
+                    WeekdaySwitch w = new WeekdaySwitch(newStartDate.AddDays(i), this.ShortcourseStart.Value, Frequency, Frequency == AdminFrequency.Frequency.EVERY_X_WEEKS ? FreqXWeek : FreqXDate);
                     if (Frequency == AdminFrequency.Frequency.ON_AND_OFF_DAYS)
                     {
                         w.ONDays = this.ONDays.HasValue ? this.ONDays.Value : 0;
@@ -3494,7 +3495,7 @@ left join drug on drug.code = pre.drugcode where (select count(*) from drug wher
                 // or reversed dates test nothing, and the result is false.
                 while (i < (endDate - startDate).Days)
                 {
-                    w = new WeekdaySwitch(startDate.AddDays(i), this.ShortcourseStart.Value, AdminFrequency.GetFrequency(freq), this.FreqXDate);
+                    w = new WeekdaySwitch(startDate.AddDays(i), this.ShortcourseStart.Value, AdminFrequency.GetFrequency(freq), Frequency == AdminFrequency.Frequency.EVERY_X_WEEKS ? FreqXWeek : FreqXDate);
                     if (AdminFrequency.GetFrequency(freq) == AdminFrequency.Frequency.ON_AND_OFF_DAYS)
                     {
                         w.ONDays = this.ONDays.HasValue ? this.ONDays.Value : 0;

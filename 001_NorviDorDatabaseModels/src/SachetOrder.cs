@@ -304,13 +304,15 @@ namespace NorviDor.DatabaseModels
         }
 
         /// <summary>
-        /// Only the pack start date range filters the result; every facility and ward falls within
-        /// it.
+        /// The facility's orders for the ward with a pack start date in the range, both ends
+        /// included.
         /// </summary>
         public static SachetOrder[] FindOrders(Facility fac, string ward, DateTime fromDate, DateTime toDate)
         {
             return FindAll(typeof(SachetOrder),
                 new ICriterion[] { 
+                    Restrictions.Eq("Facility", fac),
+                    Restrictions.Eq("Ward", ward),
                     Restrictions.Between("PackStartDate", fromDate, toDate)
                 }) as SachetOrder[];
         }

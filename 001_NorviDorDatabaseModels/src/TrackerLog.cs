@@ -19,7 +19,7 @@ namespace NorviDor.DatabaseModels
         /// <summary>
         /// Primary Key
         /// </summary>
-        [PrimaryKey(PrimaryKeyType.HiLo, "TRACKER_LOG_ID")]
+        [PrimaryKey(PrimaryKeyType.Native, "TRACKER_LOG_ID")]
         public int Id
         {
             get { return id; }
@@ -56,7 +56,7 @@ namespace NorviDor.DatabaseModels
 
 
             // The period is inclusive at both ends, and ordering by Id descending stands in for
-            // newest first because HiLo keys grow with insertion.
+            // newest first because identity keys grow with insertion.
             object result = FindAll(typeof(TrackerLog), new Order[] { Order.Desc("Id")} , new ICriterion[] 
             {
 		        Restrictions.Ge("Date", fromDate),
@@ -72,7 +72,7 @@ namespace NorviDor.DatabaseModels
         {
             logger.Info(note);
             // Plain SQL instead of ActiveRecord: the row gets only date and note, so
-            // TRACKER_LOG_ID must be filled by the database, not by the HiLo generator.
+            // TRACKER_LOG_ID is filled by the database (an identity key).
             IDbCommand cmd = Utils.GetConnection().CreateCommand();
             cmd.CommandText = @"INSERT INTO TRACKER_LOG (TRACKER_DATE, TRACKER_NOTE) 
                 VALUES (@P1, @P2)";

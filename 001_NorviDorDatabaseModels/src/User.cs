@@ -19,8 +19,7 @@ namespace NorviDor.DatabaseModels
 
 
         /// <summary>
-        /// A new user starts with ID -1, so SmartSave treats it as existing and updates rather than
-        /// inserting; only an ID of 0 gets a fresh key.
+        /// A new user starts with ID -1; SmartSave gives it a fresh key.
         /// </summary>
         public User()
         {
@@ -162,9 +161,9 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public int SmartSave()
         {
-            // Assigned keys: an ID of 0 means unsaved, so a new key is drawn from KeyKeeper before
-            // the insert and written back to ID.
-            if (ID == 0)
+            // Assigned keys: an ID of 0 or -1 means unsaved, so a new key is drawn from KeyKeeper
+            // before the insert and written back to ID.
+            if (ID <= 0)
             {
                 ID = KeyKeeper.GetNextID(Consts.KEY_USER);
                 CreateAndFlush();
