@@ -14,7 +14,7 @@ namespace Backend.Tests.Models
     {
         public PrescriptionTests(ModelsDatabase db)
         {
-            db.Clear(typeof(Prescription), typeof(Foil), typeof(Patient), typeof(Facility));
+            db.Clear(typeof(Prescription));
         }
 
         internal static Foil NewFoil(string lastname)

@@ -44,7 +44,7 @@ namespace Backend.Tests.Models
             Assert.Equal(1001, ScriptTracking.FirstNeedImportScript().ScriptNumber);
             Assert.Equal(1002, ScriptTracking.GetPatientLastScript(pat.Id));
             Assert.Equal(2, ScriptTracking.FindByDateRangeForST(day, day.AddDays(1)).Length);
-            Assert.Equal(1, ScriptTracking.FindByIds(new List<int> { amox.ID, amox.ID + 1000 }).Count);
+            Assert.Single(ScriptTracking.FindByIds(new List<int> { amox.ID, amox.ID + 1000 }));
             Assert.Null(ScriptTracking.LastScript(day));
             Assert.True(ScriptTracking.IsExistingID(amox.ID));
         }
