@@ -673,7 +673,7 @@ namespace NorviDor.DatabaseModels.Services
                 }
                 else if (key.Equals(CommonConsts.SETTING_DAA_COMMUNITY_PATIENT_ONLY))
                 {
-                    PPPConfiguration.DaaCommunityPatientOnly = val.Equals("N");
+                    PPPConfiguration.DaaCommunityPatientOnly = bool.Parse(val);
                 }
                 else if (key.Equals(CommonConsts.SETTING_DAA_FOIL))
                 {
