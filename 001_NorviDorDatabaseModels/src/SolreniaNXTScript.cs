@@ -19,6 +19,7 @@ namespace NorviDor.DatabaseModels
         /// <summary>
         /// Solrenia_Cust_Nbr
         /// </summary>
+        [Property]
         public string StoreNumber { get; set; }
         public string IsHospitalOrFacilityPatient { get; set; }
         public string ApprovalNumber { get; set; }
@@ -61,7 +62,9 @@ namespace NorviDor.DatabaseModels
         public string PatientSuburb { get; set; }
         public string PatientPostalState { get; set; }
         public string PatientPostcode { get; set; }
+        [Property]
         public string PatientDateOfBirth { get; set; }
+        [Property]
         public string PatientGender { get; set; }
 
 
@@ -74,6 +77,7 @@ namespace NorviDor.DatabaseModels
         /// <summary>
         /// Fld_Scrptr_Name
         /// </summary>
+        [Property]
         public string PrescriberName { get; set; }
 
         /// <summary>
@@ -111,6 +115,7 @@ namespace NorviDor.DatabaseModels
         /// <summary>
         /// Fld_Prod_Desc
         /// </summary>
+        [Property]
         public string Description { get; set; }
         public string AlternateDescription { get; set; }
         public string GenericIngredient { get; set; }
@@ -123,6 +128,7 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public string ScriptClass { get; set; }
         public string ScriptStatus { get; set; }
+        [Property]
         public string DirectionsFull { get; set; }
 
         /// <summary>
@@ -136,11 +142,13 @@ namespace NorviDor.DatabaseModels
         /// <summary>
         /// Fld_Scrpt_Rpts
         /// </summary>
+        [Property]
         public int Repeats { get; set; }
 
         /// <summary>
         /// Fld_Scrpt_Curr_Rpt_Nbr
         /// </summary>
+        [Property]
         public int RepeatNumber { get; set; }
 
         /// <summary>
@@ -152,6 +160,7 @@ namespace NorviDor.DatabaseModels
         /// <summary>
         /// Erx_Scrpt_Id
         /// </summary>
+        [Property]
         public string ErxScriptId { get; set; }
         public string IsReg24Dispensing { get; set; }
         public string IsImmediateSupply { get; set; }
@@ -168,12 +177,14 @@ namespace NorviDor.DatabaseModels
         /// Prescribed date of the script 
         /// Fld_Rx_Dt
         /// </summary>
+        [Property]
         public string PrescribedDate { get; set; }
 
         /// <summary>
         /// DispensedDate
         /// Fld_Rx_Dispensed_Dt
         /// </summary>
+        [Property]
         public DateTime DispenseDate { get; set; }
         public string ScriptType { get; set; }
         public string ScriptTypeHotKey { get; set; }
