@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Castle.ActiveRecord;
+using NorviDor.DatabaseModels;
+using NorviDor.DatabaseModels.Dto;
+using Xunit;
+
+namespace Backend.Tests.Models
+{
+    /// <summary>
+    /// M13-M16: finding patients, patient lists, saving a patient and questions on its profile.
+    /// </summary>
+    [Collection(ModelsCollection.Name)]
+    public class PatientTests
+    {
+        private readonly ModelsDatabase db;
+        private readonly Guid pharmacy = Guid.NewGuid();
+        private readonly Facility rose;
+        private readonly Facility oak;
+
+        public PatientTests(ModelsDatabase db)
+        {
+            this.db = db;
+            Clear(db);
+            rose = new Facility { Name = "Rose Court", DispenseCode = "RC" };
+            rose.SmartSave();
+            oak = new Facility { Name = "Oak Lodge", DispenseCode = "OL" };
+            oak.SmartSave();
+        }
+
+        internal static void Clear(ModelsDatabase db)
+        {
+            db.Clear(typeof(MedChangeHistory), typeof(VPB_History), typeof(Prescription), typeof(Foil), typeof(PatientAllergy),
+                typeof(Patient), typeof(Doctor), typeof(Facility), typeof(User));
+        }
+
+        internal static Patient NewPatient(string first, string last, Facility fac, bool active = true)
+        {
+            var p = new Patient { Firstname = first, Lastname = last, Facility = fac, Status = active };
+            p.SmartSave();
+            return p;
+        }
+
+        /// <summary>A saved foil holding the given prescriptions (drug code, pack type, morning dose).</summary>
+        internal static Foil NewFoil(Patient patient, string label, params Prescription[] items)
+        {
+            var foil = new Foil { Patient = patient, Label = label, Heading1 = "Morning", Heading2 = "Noon", Heading3 = "Evening", Heading4 = "Bedtime" };
+            foil.SmartSave();
+            foreach (Prescription p in items)
+            {
+                p.Foil = foil;
+                p.SmartSave();
+                foil.Prescriptions.Add(p);
+            }
+            return foil;
+        }
+
+        internal static Prescription Med(string code, string packType, double dose1, double dose2 = 0)
+        {
+            return new Prescription { DrugCode = code, DrugName = code + " tablet", PackType = packType, Dose1 = dose1, Dose2 = dose2,
+                Dir = "Take " + code, NoStartDate = true, NoEndDate = true, Mon = true, Tue = true, Wed = true, Thur = true, Fri = true, Sat = true, Sun = true };
+        }
+
+        [Fact]
+        public void PatientsAreFoundByIdNamesFacilityDoctorPharmacyAndExternalIds()
+        {
+            var doctor = new Doctor { Firstname = "Gail", Lastname = "House" };
+            doctor.SmartSave();
+            var ann = new Patient { Firstname = "Ann", Lastname = "Smith", Facility = rose, Doctor = doctor, PharmacyGuid = pharmacy,
+                WebsterId = 11, MMPatientId = 21, iCarePatientID = 31, SolreniaPatientId = 41, Consent6CPAHealthOutcomeInfo = true };
+            ann.SmartSave();
+            Patient bob = NewPatient("Bob", "Smithers", rose, active: false);
+            Patient cai = NewPatient("Cai", "Jones", oak);
+
+            Assert.Equal("Smith", Patient.FindById(ann.Id).Lastname);
+            Assert.Null(Patient.FindById(cai.Id + 1000));
+            Assert.Same(Patient.FindByIdCaching(ann.Id), Patient.FindByIdCaching(ann.Id));
+            Assert.Equal(ann.Id, Assert.Single(Patient.FindByIdByProperty(ann.Id)).Id);
+            Assert.Equal(ann.Id, Assert.Single(Patient.FindByWebsterId(11)).Id);
+            Assert.Equal(ann.Id, Assert.Single(Patient.FindByMMPatientId(21)).Id);
+            Assert.Equal(ann.Id, Assert.Single(Patient.FindByiCarePatientId(31)).Id);
+            Assert.Equal(ann.Id, Assert.Single(Patient.FindBySolreniaPatientId(41, pharmacy)).Id);
+            Assert.Empty(Patient.FindBySolreniaPatientId(41, Guid.NewGuid()));
+            Assert.Equal(ann.Id, Patient.FindBySolreniaPatientId(41).Id);
+            Assert.Equal(ann.Id, Patient.FindByPatientId(ann.Id, pharmacy).Id);
+            Assert.Null(Patient.FindByPatientId(bob.Id, pharmacy));
+            Assert.Equal(ann.Id, Assert.Single(Patient.FindByLastname("Smith")).Id);
+            Assert.Equal(ann.Id, Assert.Single(Patient.FindByDoctor(doctor)).Id);
+            Assert.Equal(bob.Id, Assert.Single(Patient.FindByFistNameAndLastName("Bob", "Smithers")).Id);
+            Assert.Equal(new[] { ann.Id, bob.Id }, Patient.FindByFistNameOrLastName("Smi").Select(p => p.Id).OrderBy(i => i));
+            Assert.Equal(ann.Id, Assert.Single(Patient.FindPatientsConsent6CPAHealthOutcomeInfo()).Id);
+            Assert.Equal(ann.Id, Assert.Single(Patient.FindAllByFacility(rose)).Id);
+            Assert.Equal(2, Patient.FindAllByFacility(rose, true).Length);
+            Assert.Equal(new[] { ann.Id, cai.Id }, Patient.FindAllByFacilityIds(new[] { rose.Id, oak.Id }).Select(p => p.Id).OrderBy(i => i));
+            Assert.Equal(2, Patient.FindAll(false).Length);
+            Assert.Equal(3, Patient.FindAll(true).Length);
+            Assert.Equal(bob.Id, Assert.Single(Patient.FindAllInactive(false, rose)).Id);
+            Assert.Equal(bob.Id, Assert.Single(Patient.FindAllUnmatchedMM(rose)).Id);
+            Assert.Equal(2, Patient.FindPatientByFacility(rose).Count);
+            Assert.Equal(new[] { ann.Id, cai.Id }, Patient.FindByIds(new List<int> { ann.Id, cai.Id }).Select(p => p.Id).OrderBy(i => i));
+        }
+    }
+}
