@@ -1043,10 +1043,9 @@ namespace NorviDor.DatabaseModels
                                         " and (upper(p.Lastname) like :patName or upper(p.Firstname) like :patName " +
                                         " or (upper(p.Lastname) like :firstName and upper(p.Firstname) like :lastName))";
 
-                // With showInactive and a name, the Status filter is dropped, and the select
-                // returns the Facility entity in column 6 rather than its name.
+                // With showInactive and a name, the Status filter is dropped.
                 if (showInactive)
-                    hql = "select p.Id,p.Title,p.Firstname,p.Lastname,p.Room,p.Telephone,p.Facility, p.Status, p.InHospital, p.LastMedChange, p.Notes, p.DateLastChecked, p.PharmacyGuid, p.Ward, p.DAAFunding from Patient p  where (upper(p.Lastname) like :patName or upper(p.Firstname) like :patName " +
+                    hql = "select p.Id,p.Title,p.Firstname,p.Lastname,p.Room,p.Telephone,p.Facility.Name, p.Status, p.InHospital, p.LastMedChange, p.Notes, p.DateLastChecked, p.PharmacyGuid, p.Ward, p.DAAFunding from Patient p  where (upper(p.Lastname) like :patName or upper(p.Firstname) like :patName " +
                                         " or (upper(p.Lastname) like :firstName and upper(p.Firstname) like :lastName))";
             }
             if (facilityId.HasValue)
@@ -1057,7 +1056,7 @@ namespace NorviDor.DatabaseModels
             // in hospital.
             if (hasNoPatName)
             {
-                var inHospStr = " and p.InHospital in (null, 0)";
+                var inHospStr = " and (p.InHospital is null or p.InHospital = 0)";
                 hql += inHospStr;
             }
             if (sortByRoom)
@@ -1124,10 +1123,9 @@ namespace NorviDor.DatabaseModels
                                         " or (upper(p.Lastname) like :firstName and upper(p.Firstname) like :lastName))" +
                                         " and p.Facility.Id = " + facId;
 
-                // With showInactive, the Status filter is dropped and Facility is selected as the
-                // entity rather than its name. The facility restriction is kept.
+                // With showInactive, the Status filter is dropped. The facility restriction is kept.
                 if (showInactive)
-                    hql = "select p.Id,p.Title,p.Firstname,p.Lastname,p.Room,p.Telephone,p.Facility, p.Status, p.PharmacyGuid, p.InHospital from Patient p  where (upper(p.Lastname) like :patName or upper(p.Firstname) like :patName " +
+                    hql = "select p.Id,p.Title,p.Firstname,p.Lastname,p.Room,p.Telephone,p.Facility.Name, p.Status, p.PharmacyGuid, p.InHospital from Patient p  where (upper(p.Lastname) like :patName or upper(p.Firstname) like :patName " +
                                         " or (upper(p.Lastname) like :firstName and upper(p.Firstname) like :lastName)) and p.Facility.Id = " + facId;
             }
 
@@ -1647,7 +1645,7 @@ namespace NorviDor.DatabaseModels
             if (filterOutInHospital)
             {
                 //includes both null and 0 since migrated records could have null
-                var inHospStr = " and p.InHospital in (null, 0)";
+                var inHospStr = " and (p.InHospital is null or p.InHospital = 0)";
                 hql += inHospStr;
             }
 

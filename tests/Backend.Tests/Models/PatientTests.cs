@@ -100,5 +100,56 @@ namespace Backend.Tests.Models
             Assert.Equal(2, Patient.FindPatientByFacility(rose).Count);
             Assert.Equal(new[] { ann.Id, cai.Id }, Patient.FindByIds(new List<int> { ann.Id, cai.Id }).Select(p => p.Id).OrderBy(i => i));
         }
+
+        [Fact]
+        public void PatientListsShowActivePatientsWithTheirFacilityName()
+        {
+            var doctor = new Doctor { Firstname = "Gail", Lastname = "House" };
+            doctor.SmartSave();
+            Patient ann = NewPatient("Ann", "Smith", rose);
+            ann.Room = "12";
+            ann.Doctor = doctor;
+            ann.Doctor3 = doctor;
+            ann.DateImported = new DateTime(2024, 3, 5);
+            ann.SmartSave();
+            Patient bob = NewPatient("Bob", "Smithers", rose, active: false);
+            Patient cai = NewPatient("Cai", "Jones", rose);
+            cai.Room = "3";
+            cai.InHospital = true;
+            cai.SmartSave();
+            Patient dee = NewPatient("Dee", "Brown", oak);
+            dee.Doctor = doctor;
+            dee.SmartSave();
+            NewFoil(ann, "Foil 1", Med("M2PAN", "P", 1));
+            // Migrated rows may hold no in-hospital flag at all.
+            using (var session = db.SessionFactory.OpenSession())
+                session.CreateSQLQuery("update Patient set InHospital = null where patId = :id").SetInt32("id", dee.Id).ExecuteUpdate();
+
+            PatientData[] all = Patient.FindAllPatientData(false, false, "", null);
+            Assert.Equal(new[] { "Brown", "Jones", "Smith" }, all.Select(p => p.LastName));
+            Assert.Equal("Oak Lodge", all[0].FacilityName);
+            Assert.Equal(new[] { "Smith", "Jones" }, Patient.FindAllPatientData(false, true, "", rose.Id).Select(p => p.LastName));
+            Assert.Equal(new[] { "Smith", "Smithers" }, Patient.FindAllPatientData(true, false, "SMI", null).Select(p => p.LastName));
+            // Without a name, patients in hospital are left out; rows with no flag count as not in hospital.
+            Assert.Equal(new[] { "Brown", "Smith" }, Patient.FindAllPatientData(false, "", false).Select(p => p.LastName));
+            PatientData[] named = Patient.FindAllPatientData(true, "smithers", false);
+            Assert.Equal("Rose Court", Assert.Single(named).FacilityName);
+            Assert.False(named[0].Status);
+            Assert.Equal("Rose Court", Assert.Single(Patient.FindFacilityPatientData(true, rose.Id, "smithers", false)).FacilityName);
+            Assert.Equal(new[] { "Jones", "Smith" }, Patient.FindFacilityPatientData(false, rose.Id, "", false).Select(p => p.LastName));
+            Assert.Equal(new[] { "Brown", "Smith" }, Patient.FindFacilityPatientData(0, false).Select(p => p.LastName));
+            Assert.Equal(new[] { "Smith" }, Patient.FindFacilityPatientData(rose.Id, false, false, "sm").Select(p => p.LastName));
+            Assert.Equal("Smith", Patient.FindPatientData(ann.Id).LastName);
+            Assert.Null(Patient.FindPatientData(bob.Id));
+            Assert.Equal(new[] { "Jones", "Smith" }, Patient.FindFacilityPatients(false, rose.Id, false).Select(p => p.LastName));
+            Assert.Equal(3, Patient.FindFacilityAllPatientData(rose.Id, true).Length);
+            Assert.Equal(new[] { "Brown", "Smith" }, Patient.FindDoctorPatients(false, doctor.Id, false).Select(p => p.LastName));
+            Assert.Equal("Smith", Assert.Single(Patient.FindDoctor3Patients(false, doctor.Id, false)).LastName);
+            Assert.Equal("Smith", Patient.FindPatientsImported(new DateTime(2024, 3, 1), new DateTime(2024, 3, 9)).First(p => p.Id == ann.Id).LastName);
+            PatientData onDrug = Assert.Single(Patient.FindPatientsOnThisDrugForMYDA(rose.Id, "m2pan", false, true));
+            Assert.Equal(ann.Id, onDrug.Id);
+            Assert.Equal("Take M2PAN", onDrug.Telephone);
+            Assert.Equal(new[] { "RC", "OL" }, Patient.FindFacilityDisPenseCodeByPatientId(new List<int> { ann.Id, dee.Id }).OrderBy(p => p.Id).Select(p => p.Facility.DispenseCode));
+        }
     }
 }
