@@ -98,11 +98,11 @@ namespace NorviDor.DatabaseModels
         }
 
         [JsonIgnore]
-        [Property("OLD_VALUE")]
+        [Property("OLD_VALUE", Length = int.MaxValue)]
         public string OldValue { get; set; }
 
         [JsonIgnore]
-        [Property("NEW_VALUE")]
+        [Property("NEW_VALUE", Length = int.MaxValue)]
         public string NewValue { get; set; }
 
         [Property("PRESCRIPTION_ID")]

@@ -151,5 +151,47 @@ namespace Backend.Tests.Models
             Assert.Equal("Take M2PAN", onDrug.Telephone);
             Assert.Equal(new[] { "RC", "OL" }, Patient.FindFacilityDisPenseCodeByPatientId(new List<int> { ann.Id, dee.Id }).OrderBy(p => p.Id).Select(p => p.Facility.DispenseCode));
         }
+
+        [Fact]
+        public void SavingAPatientKeepsItsSoundexAndMedsAndCeasesThemWhenMadeInactive()
+        {
+            var drug = new Drug { Code = "M2ATO", Name = "Atorvastatin 20mg", Genname = "atorvastatin", Description = "white round" };
+            drug.SmartSave();
+            var ann = new Patient { Firstname = "Ann", Lastname = "Smith", Facility = rose };
+            int id = ann.SmartSave();
+            Assert.Equal("S530", ann.LastNameSoundex);
+            Assert.True((DateTime.UtcNow - ann.LastUpdate.Value).TotalMinutes < 1);
+
+            Prescription added = ann.AddMed("M2ATO", null, "S100", "One at night");
+            Assert.Null(ann.AddMed("NOSUCH", null, "S101", "One daily"));
+            Assert.Equal("Sachet Foil 1", Assert.Single(Foil.FindByPatientId(id)).Label);
+            Assert.Equal("One at night", Prescription.FindById(added.Id).Dir);
+            Prescription hand = Med("M2MET", "P", 1);
+            hand.HandPacked = true;
+            NewFoil(ann, "Foil 2", hand);
+
+            Patient copy = Patient.FindById(id);
+            copy.Lastname = "Smyth";
+            copy.SmartSave();
+            Assert.Equal("Smyth", Patient.FindById(id).Lastname);
+            Assert.Same(copy, Patient.FindByIdCaching(id));
+            copy.Telephone = "5550101";
+            copy.Save();
+            Assert.Equal("5550101", Patient.FindById(id).Telephone);
+
+            using (new SessionScope())
+                Patient.FindById(id).DisableHandPackedItems(null);
+            Assert.False(Prescription.FindById(hand.Id).HandPacked);
+            using (new SessionScope())
+            {
+                Patient inactive = Patient.FindById(id);
+                inactive.Status = false;
+                inactive.SmartSave();
+            }
+            Assert.True(Prescription.FindById(added.Id).hasExpiredOrCeasedToToday);
+            Assert.True(Prescription.FindById(hand.Id).hasExpiredOrCeasedToToday);
+            Assert.Equal(new[] { "N", "U", "Z", "Z" }, MedChangeHistory.FindByDate(DateTime.Today, DateTime.Today.AddDays(1), ann)
+                .Select(h => h.State).OrderBy(x => x));
+        }
     }
 }
