@@ -193,5 +193,34 @@ namespace Backend.Tests.Models
             Assert.Equal(new[] { "N", "U", "Z", "Z" }, MedChangeHistory.FindByDate(DateTime.Today, DateTime.Today.AddDays(1), ann)
                 .Select(h => h.State).OrderBy(x => x));
         }
+
+        [Fact]
+        public void ProfileQuestionsAnswerFromThePatientsFoils()
+        {
+            var ann = new Patient { Firstname = "Annabelle", Lastname = "Smith", Facility = rose, PharmacyGuid = pharmacy, SolreniaPatientId = 77 };
+            ann.SmartSave();
+            Prescription ceased = Med("M2WAR", "P", 1);
+            ceased.ShortcourseEnd = DateTime.Today.AddDays(-2);
+            NewFoil(ann, "Foil 1", Med("M2PAN", "P", 1), Med("M2PAR", "W", 2), ceased);
+            NewFoil(ann, "Foil 2", Med("M2PAN", "U", 0, 1));
+
+            new Drug { Code = "M2PAR", Name = "Paracetamol 500mg", Genname = "paracetamol" }.SmartSave();
+            using (new SessionScope(FlushAction.Never))
+            {
+                Patient p = Patient.FindById(ann.Id);
+                Assert.True(p.IsDrugInProfile("M2PAN"));
+                Assert.False(p.IsDrugInProfile("M2WAR"));
+                Assert.False(p.IsDrugInProfile("NOSUCH"));
+                Assert.Equal(new[] { "P", "U" }, p.GetDrugsInProfile("M2PAN").Select(d => d.PackType).OrderBy(t => t));
+                Assert.Equal("M2PAR", p.GetDrugInProfile("M2PAR").DrugCode);
+                Assert.Null(p.GetDrugInProfile("NOSUCH"));
+            }
+            Assert.Equal("Take M2PAR", Patient.GetDrugDirection(new QuickDispense { SolreniaPatientID = 77, DrugCode = "M2PAR" }, pharmacy));
+            Assert.Equal("", Patient.GetDrugDirection(new QuickDispense { SolreniaPatientID = 78, DrugCode = "M2PAR" }, pharmacy));
+            Assert.Equal("Annabelle Smith", ann.Fullname);
+            Assert.Equal("Smith, Annabelle", ann.LastNameFirstName);
+            Assert.Equal("Anna Smith", ann.FirstNameLastNameWithMaxLength(10));
+            Assert.Equal("Facility: Rose Court, Room: 4", new Patient { Facility = rose, Room = "4" }.NursingHomeRoom);
+        }
     }
 }
