@@ -41,9 +41,12 @@ namespace Castle.ActiveRecord
 
         public object ReplaceElements(object original, object target, ICollectionPersister persister, object owner, IDictionary copyCache, ISessionImplementor session)
         {
+            // As NHibernate's own collections do on a merge: the target takes each element's merged copy.
+            List<object> elements = ((IEnumerable)original).Cast<object>()
+                .Select(element => persister.ElementType.Replace(element, null, session, owner, copyCache)).ToList();
             IList result = (IList)target;
             result.Clear();
-            foreach (object element in (IEnumerable)original)
+            foreach (object element in elements)
                 result.Add(element);
             return result;
         }
