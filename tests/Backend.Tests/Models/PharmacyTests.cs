@@ -1,0 +1,51 @@
+using System;
+using System.Linq;
+using System.Text;
+using NorviDor.DatabaseModels;
+using Xunit;
+
+namespace Backend.Tests.Models
+{
+    /// <summary>
+    /// M21: the pharmacy record and its PPP/DoseAid settings.
+    /// </summary>
+    [Collection(ModelsCollection.Name)]
+    public class PharmacyTests
+    {
+        public PharmacyTests(ModelsDatabase db)
+        {
+            db.Clear(typeof(PharmacySettings), typeof(Pharmacy));
+        }
+
+        [Fact]
+        public void PharmacySettingsJsonIsSavedInItsOwnRowAndReadBack()
+        {
+            Guid guid = Guid.NewGuid();
+            var main = new Pharmacy { Name = "Main St Pharmacy", PharmacyID = "MSP1", PharmacyGuid = guid, PPPSettingsJson = "{\"ppp\":1}", DoseAidSettingsJson = "{\"cassette\":\"A\"}" };
+            int id = main.SmartSave();
+            // A pharmacy from before the settings table keeps its JSON in the legacy columns.
+            var legacy = new Pharmacy { Name = "Old Town Pharmacy", PharmacyID = "OTP2", PPPSettings = Encoding.UTF8.GetBytes("{\"ppp\":2}") };
+            legacy.SmartSave();
+
+            Assert.True((DateTime.UtcNow - main.LastUpdate.Value).TotalMinutes < 1);
+            Assert.Equal(id, Pharmacy.FindByGuid(guid).ID);
+            Assert.Equal("Old Town Pharmacy", Pharmacy.FindById("OTP2").Name);
+            Assert.Null(Pharmacy.FindById("ZZZZ"));
+            Assert.Equal(2, Pharmacy.FindAll().Length);
+            Assert.NotNull(Pharmacy.First());
+
+            Pharmacy found = Pharmacy.FindByGuid(guid);
+            Assert.Equal("{\"ppp\":1}", found.PPPSettingsJson);
+            Assert.Equal("{\"cassette\":\"A\"}", found.DoseAidSettingsJson);
+            Assert.Equal("{\"ppp\":2}", Pharmacy.FindById("OTP2").PPPSettingsJson);
+            Assert.Equal("", Pharmacy.FindById("OTP2").DoseAidSettingsJson);
+            PharmacySettings settings = PharmacySettings.FindByPharmacy(found);
+            Assert.Equal("{\"ppp\":1}", Encoding.UTF8.GetString(settings.PPPSettingsJson));
+
+            found.DoseAidSettingsJson = "{\"cassette\":\"B\"}";
+            found.SmartSave();
+            Assert.Equal("{\"cassette\":\"B\"}", Pharmacy.FindByGuid(guid).DoseAidSettingsJson);
+            Assert.Equal(settings.ID, PharmacySettings.FindByPharmacy(found).ID);
+        }
+    }
+}
