@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Castle.ActiveRecord;
 using Common;
 using NorviDor.DatabaseModels;
 using NorviDor.Tools;
