@@ -26,6 +26,12 @@ namespace Castle.ActiveRecord.Framework
     {
         private readonly ISessionFactory sessionFactory;
 
+        // The newest session opened outside a scope on this thread. NHibernate's LINQ provider holds
+        // its session only weakly, so a query built on a session nobody else holds could lose it to
+        // the garbage collector before it runs.
+        [ThreadStatic]
+        private static ISession lastOutsideScope;
+
         public SessionFactoryHolder(ISessionFactory sessionFactory)
         {
             this.sessionFactory = sessionFactory;
@@ -41,7 +47,7 @@ namespace Castle.ActiveRecord.Framework
             SessionScope scope = SessionScope.Current;
             if (scope != null)
                 return scope.GetSession(sessionFactory);
-            return sessionFactory.OpenSession();
+            return lastOutsideScope = sessionFactory.OpenSession();
         }
 
         public void ReleaseSession(ISession session)
