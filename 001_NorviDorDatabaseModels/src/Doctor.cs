@@ -387,9 +387,8 @@ namespace NorviDor.DatabaseModels {
                     dr.Address = string.Format("{0} {1} {2}", Utils.ToZ(row, "DRADDRESS"), Utils.ToZ(row, "DRSUBURB"), Utils.ToZ(row, "DRPOSTCODE")).Trim();
                 else
                     dr.Address = string.Format("{0} {1} {2} {3}", Utils.ToZ(row, "DRADDRESS"), Utils.ToZ(row, "DRSUBURB"), aStr, Utils.ToZ(row, "DRPOSTCODE")).Trim();
-                // The fax column fills Phone and the phone column fills Mobile.
-                dr.Phone = Utils.ToZ(row, "DRFAXNO");
-                dr.Mobile = Utils.ToZ(row, "DRPHONENO");
+                dr.Phone = Utils.ToZ(row, "DRPHONENO");
+                dr.Mobile = Utils.ToZ(row, "DRMOBILE");
                 dr.PBSApprovalNumber = Utils.ToZ(row, "DRPRESCNO");
                 dr.Email = Utils.ToZ(row, "DREMAIL");
                 dr.PharmacyGuid = pharmacyGuid;
