@@ -1252,9 +1252,8 @@ namespace NorviDor.DatabaseModels
                     //When it is anytype return the older one;
                     var bpDate = BlisterNextPackCycle;
                     var spDate = SachetNextPackCycle;
-                    // When both dates exist, the earlier one is returned. If only one exists, the
-                    // blister value is returned, and it may be null.
-                    if (bpDate != null && spDate != null && bpDate > spDate)
+                    // When both dates exist, the earlier one is returned; otherwise the one that exists.
+                    if (bpDate == null || (spDate != null && bpDate > spDate))
                         return SachetNextPackCycle;
                     return BlisterNextPackCycle;
                 }
