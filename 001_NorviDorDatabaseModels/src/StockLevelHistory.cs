@@ -67,12 +67,11 @@ namespace NorviDor.DatabaseModels
         }
 
         /// <summary>
-        /// Sums every row for the ranking, reverted ones included, and returns 0 when there are
-        /// none.
+        /// Sums the rows for the ranking that are not reverted, and returns 0 when there are none.
         /// </summary>
         public static double TotalBalanceChanged(int rankingId)
         {            
-            return GetHistories(rankingId).Sum(s => s.AdjustmentValue);
+            return GetHistories(rankingId).Where(s => !s.IsReverted).Sum(s => s.AdjustmentValue);
         }
 
         public static StockLevelHistory GetById(int id)

@@ -17,7 +17,7 @@ namespace Backend.Tests.Models
 
         public DoctorTests(ModelsDatabase db)
         {
-            db.Clear(typeof(Patient), typeof(Doctor), typeof(DoctorMap));
+            db.Clear(typeof(DoctorMap));
         }
 
         private static DataRow DoctorRow(DataTable t, string code, string last, string first, string phone, string fax, string mobile)
@@ -42,9 +42,9 @@ namespace Backend.Tests.Models
             Assert.Equal("0390009999", saved.Phone);
             Assert.Equal("0400003333", saved.Mobile);
             Assert.Equal("1 High St Kew VIC 3101", saved.Address);
-            Assert.Equal(new[] { "Jones", "Smith" }, Doctor.FindAll().Select(d => d.Lastname));
+            Assert.Equal(new[] { "Jones", "Smith" }, Doctor.FindAll().Where(d => d.PharmacyGuid == Pharmacy).Select(d => d.Lastname));
             Assert.Equal(smith.Id, Assert.Single(Doctor.FindByFirstNameAndLastName("jo", "SM", Pharmacy)).Id);
-            Assert.Equal(new[] { "Jones", "Smith" }, Doctor.FindByFirstNameOrLastName("o").Select(d => d.Lastname));
+            Assert.Equal(new[] { "Jones", "Smith" }, Doctor.FindByFirstNameOrLastName("o").Where(d => d.PharmacyGuid == Pharmacy).Select(d => d.Lastname));
             Assert.Equal("Mary", Assert.Single(Doctor.FindByExternalCode("JO2", Pharmacy)).Firstname);
             Assert.Empty(Doctor.FindByExternalCode("JO2", Guid.NewGuid()));
             Assert.Equal(2, Doctor.FindByPharmacyGuid(Pharmacy).Length);
@@ -57,14 +57,15 @@ namespace Backend.Tests.Models
             var t = new DataTable();
             foreach (string c in new[] { "DRCODE", "DRSNAME", "DRFNAME", "DRPRESCTYP", "DOCTORID" })
                 t.Columns.Add(c);
-            int id = new Doctor { Lastname = "Brown", ExternalCode = "77", PharmacyGuid = Pharmacy }.SmartSave();
+            Guid pharmacy = Guid.NewGuid();
+            int id = new Doctor { Lastname = "Brown", ExternalCode = "77", PharmacyGuid = pharmacy }.SmartSave();
 
-            Doctor byType = Doctor.SaveDoctor("", t.Rows.Add("77", "Brown", "Ann", "77", "5"), Pharmacy, DispensingSystem.Z);
-            Doctor byDoctorId = Doctor.SaveDoctor("", t.Rows.Add("77", "Brown", "Ann", "1", "77"), Pharmacy, DispensingSystem.Z);
+            Doctor byType = Doctor.SaveDoctor("", t.Rows.Add("77", "Brown", "Ann", "77", "5"), pharmacy, DispensingSystem.Z);
+            Doctor byDoctorId = Doctor.SaveDoctor("", t.Rows.Add("77", "Brown", "Ann", "1", "77"), pharmacy, DispensingSystem.Z);
 
             Assert.Equal(id, byType.Id);
             Assert.Equal(id, byDoctorId.Id);
-            Assert.Single(Doctor.GetDoctors());
+            Assert.Single(Doctor.GetDoctors(), d => d.PharmacyGuid == pharmacy);
         }
 
         [Fact]

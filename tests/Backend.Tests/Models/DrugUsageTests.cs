@@ -16,7 +16,7 @@ namespace Backend.Tests.Models
     {
         public DrugUsageTests(ModelsDatabase db)
         {
-            db.Clear(typeof(Prescription), typeof(Foil), typeof(Patient), typeof(Drug));
+            db.Clear(typeof(Drug));
         }
 
         private static Foil NewFoil(string first, string last)

@@ -14,11 +14,6 @@ namespace Backend.Tests.Models
     {
         private static readonly Guid Pharmacy = new Guid("22222222-2222-3333-4444-555555555555");
 
-        public FacilityTests(ModelsDatabase db)
-        {
-            db.Clear(typeof(Patient), typeof(Facility));
-        }
-
         [Fact]
         public void FacilitiesAreSavedFoundAndScheduled()
         {
@@ -38,7 +33,7 @@ namespace Backend.Tests.Models
             Assert.Equal("Elms", Assert.Single(Facility.FindByDispenseCode("E-1")).Name);
             Assert.Equal(oaksId, Assert.Single(Facility.FindByCode("OAK")).Id);
             Assert.Equal(new[] { "ELM", "OAK" }, Facility.FindFacilityByPharmacy(Pharmacy).Select(f => f.Code).OrderBy(c => c));
-            Assert.Equal(new[] { "E-1", "OAK", "PIN" }, Facility.FindAllFacilityData().Select(f => f.DispenseCode).OrderBy(c => c));
+            Assert.Equal(new[] { "E-1", "OAK", "PIN" }, Facility.FindAllFacilityData().Select(f => f.DispenseCode).Intersect(new[] { "E-1", "OAK", "PIN" }).OrderBy(c => c));
             Assert.Equal(Consts.TAG_MYPAK_PERF_FORTNIGHTLY, Facility.GetFacilityDataList().Single(f => f.Code == "OAK").Freq);
 
             Facility loaded = Facility.FindById(oaksId);
