@@ -98,11 +98,11 @@ namespace NorviDor.DatabaseModels
         }
 
         [JsonIgnore]
-        [Property("OLD_VALUE")]
+        [Property("OLD_VALUE", Length = int.MaxValue)]
         public string OldValue { get; set; }
 
         [JsonIgnore]
-        [Property("NEW_VALUE")]
+        [Property("NEW_VALUE", Length = int.MaxValue)]
         public string NewValue { get; set; }
 
         [Property("PRESCRIPTION_ID")]
@@ -246,12 +246,11 @@ namespace NorviDor.DatabaseModels
         }
 
         /// <summary>
-        /// Both bounds are cut to midnight, so rows on toDate after 00:00 are left out; for
-        /// example, toDate 5 March 14:00 keeps only rows up to 5 March 00:00.
+        /// Whole days: rows from fromDate 00:00 up to the end of toDate.
         /// </summary>
         public static MedChangeHistory[] FindByDate(DateTime fromDate, DateTime toDate, Patient p)
         {
-            return (MedChangeHistory[])FindAll(typeof(MedChangeHistory), new[] { Order.Desc("ModDate") }, Restrictions.Ge("ModDate", fromDate.Date), Restrictions.Le("ModDate", toDate.Date), Restrictions.Eq("PatientID", p.Id));
+            return (MedChangeHistory[])FindAll(typeof(MedChangeHistory), new[] { Order.Desc("ModDate") }, Restrictions.Ge("ModDate", fromDate.Date), Restrictions.Lt("ModDate", toDate.Date.AddDays(1)), Restrictions.Eq("PatientID", p.Id));
         }
 
         /// <summary>
