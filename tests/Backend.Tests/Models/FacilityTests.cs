@@ -18,23 +18,23 @@ namespace Backend.Tests.Models
         public void FacilitiesAreSavedFoundAndScheduled()
         {
             DateTime today = DateTime.Today;
-            var oaks = new Facility { Code = "OAK", Name = "Oaks", PharmacyGuid = Pharmacy, Frequency = "APAF", UseMyPakBlisterFormat = true, MyPakBlisterFormat = "MPKP",
+            var oaks = new Facility { Code = "SCH-OAK", Name = "Oaks", PharmacyGuid = Pharmacy, Frequency = "APAF", UseMyPakBlisterFormat = true, MyPakBlisterFormat = "MPKP",
                 PackingCycle = "W", BlisterPackingCycle = "W", BlisterPackingStartDate = today.AddDays(-10) };
             oaks.SetPackTypeBlister();
-            var elms = new Facility { Code = "ELM", Name = "Elms", PharmacyGuid = Pharmacy, DispenseCode = "E-1", Frequency = "SPAK",
+            var elms = new Facility { Code = "SCH-ELM", Name = "Elms", PharmacyGuid = Pharmacy, DispenseCode = "SCH-E1", Frequency = "SPAK",
                 PackingCycle = "F", PackingStartDate = today.AddDays(-13), LeadTime = 1 };
             elms.SetPackTypeSachet();
-            var pines = new Facility { Code = "PIN", Name = "Pines", Frequency = "RWU", BlisterPackingStartDate = today.AddDays(-1),
+            var pines = new Facility { Code = "SCH-PIN", Name = "Pines", Frequency = "RWU", BlisterPackingStartDate = today.AddDays(-1),
                 PackingCycle = "W", PackingStartDate = today.AddDays(-14) };
             int oaksId = oaks.SmartSave();
             elms.SmartSave();
             pines.SmartSave();
 
-            Assert.Equal("Elms", Assert.Single(Facility.FindByDispenseCode("E-1")).Name);
-            Assert.Equal(oaksId, Assert.Single(Facility.FindByCode("OAK")).Id);
-            Assert.Equal(new[] { "ELM", "OAK" }, Facility.FindFacilityByPharmacy(Pharmacy).Select(f => f.Code).OrderBy(c => c));
-            Assert.Equal(new[] { "E-1", "OAK", "PIN" }, Facility.FindAllFacilityData().Select(f => f.DispenseCode).Intersect(new[] { "E-1", "OAK", "PIN" }).OrderBy(c => c));
-            Assert.Equal(Consts.TAG_MYPAK_PERF_FORTNIGHTLY, Facility.GetFacilityDataList().Single(f => f.Code == "OAK").Freq);
+            Assert.Equal("Elms", Assert.Single(Facility.FindByDispenseCode("SCH-E1")).Name);
+            Assert.Equal(oaksId, Assert.Single(Facility.FindByCode("SCH-OAK")).Id);
+            Assert.Equal(new[] { "SCH-ELM", "SCH-OAK" }, Facility.FindFacilityByPharmacy(Pharmacy).Select(f => f.Code).OrderBy(c => c));
+            Assert.Equal(new[] { "SCH-E1", "SCH-OAK", "SCH-PIN" }, Facility.FindAllFacilityData().Select(f => f.DispenseCode).Intersect(new[] { "SCH-E1", "SCH-OAK", "SCH-PIN" }).OrderBy(c => c));
+            Assert.Equal(Consts.TAG_MYPAK_PERF_FORTNIGHTLY, Facility.GetFacilityDataList().Single(f => f.Code == "SCH-OAK").Freq);
 
             Facility loaded = Facility.FindById(oaksId);
             Assert.True(loaded.IsBlister && loaded.IsFortnightly && loaded.IsAlpaca);
@@ -43,12 +43,12 @@ namespace Backend.Tests.Models
             Assert.Equal(new[] { today.AddDays(4), today.AddDays(10) }, new[] { range.FromDate, range.ToDate });
             Assert.False(loaded.IsPackingDueTodayOrTomorrow);
 
-            Facility sachet = Facility.FindByCode("ELM")[0];
+            Facility sachet = Facility.FindByCode("SCH-ELM")[0];
             Assert.Equal(today.AddDays(1), sachet.NextPackCycle);
             Assert.Equal(today.AddDays(14), sachet.CalculateDateRange(today, sachet.DaysInCycle).ToDate);
             Assert.True(sachet.IsPackingDueTodayOrTomorrow);
 
-            Facility any = Facility.FindByCode("PIN")[0];
+            Facility any = Facility.FindByCode("SCH-PIN")[0];
             Assert.True(any.IsAnyPackType && any.IsUnitDose);
             Assert.Null(any.BlisterNextPackCycle);
             Assert.Equal(today, any.NextPackCycle);
