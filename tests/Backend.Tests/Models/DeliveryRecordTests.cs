@@ -9,9 +9,20 @@ namespace Backend.Tests.Models
     /// M9: the delivery and pickup manifests of patients' packs.
     /// </summary>
     [Collection(ModelsCollection.Name)]
-    public class DeliveryRecordTests
+    public class DeliveryRecordTests : IDisposable
     {
+        private readonly ModelsDatabase db;
+
         public DeliveryRecordTests(ModelsDatabase db)
+        {
+            this.db = db;
+            db.Clear(typeof(DeliveryRecord));
+        }
+
+        /// <summary>
+        /// The rows refer to patients, facilities and users that other tests empty.
+        /// </summary>
+        public void Dispose()
         {
             db.Clear(typeof(DeliveryRecord));
         }

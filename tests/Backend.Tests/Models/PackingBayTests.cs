@@ -9,9 +9,20 @@ namespace Backend.Tests.Models
     /// M7: packing bays with their facilities and users, and the stock kept at a bay's drug locations.
     /// </summary>
     [Collection(ModelsCollection.Name)]
-    public class PackingBayTests
+    public class PackingBayTests : IDisposable
     {
+        private readonly ModelsDatabase db;
+
         public PackingBayTests(ModelsDatabase db)
+        {
+            this.db = db;
+            db.Clear(typeof(StockLevelHistory), typeof(DrugRankingLocation), typeof(PBFacilityUserAssignment));
+        }
+
+        /// <summary>
+        /// The rows refer to patients, facilities and users that other tests empty.
+        /// </summary>
+        public void Dispose()
         {
             db.Clear(typeof(StockLevelHistory), typeof(DrugRankingLocation), typeof(PBFacilityUserAssignment));
         }
