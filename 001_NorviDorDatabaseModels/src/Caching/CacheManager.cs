@@ -9,14 +9,20 @@ namespace NorviDor.DatabaseModels.Caching
     /// </summary>
     public abstract class CacheItem<T> where T : class
     {
-        protected CacheItem(object id)
+        private readonly Func<T> load;
+
+        protected CacheItem(object id, Func<T> load)
         {
             Key = typeof(T).Name + "#" + id;
+            this.load = load;
         }
 
         public string Key { get; private set; }
 
-        internal abstract T Load();
+        internal T Load()
+        {
+            return load();
+        }
     }
 
     /// <summary>
@@ -46,76 +52,26 @@ namespace NorviDor.DatabaseModels.Caching
 
     public class DrugCacheItem : CacheItem<Drug>
     {
-        private readonly string code;
-
-        public DrugCacheItem(string code) : base(code)
-        {
-            this.code = code;
-        }
-
-        internal override Drug Load()
-        {
-            return Drug.FindByCode2(code);
-        }
+        public DrugCacheItem(string code) : base(code, () => Drug.FindByCode2(code)) { }
     }
 
     public class FoilCacheItem : CacheItem<Foil>
     {
-        private readonly int id;
-
-        public FoilCacheItem(int id) : base(id)
-        {
-            this.id = id;
-        }
-
-        internal override Foil Load()
-        {
-            return Foil.FindById(id);
-        }
+        public FoilCacheItem(int id) : base(id, () => Foil.FindById(id)) { }
     }
 
     public class PatientCacheItem : CacheItem<Patient>
     {
-        private readonly int id;
-
-        public PatientCacheItem(int id) : base(id)
-        {
-            this.id = id;
-        }
-
-        internal override Patient Load()
-        {
-            return Patient.FindById(id);
-        }
+        public PatientCacheItem(int id) : base(id, () => Patient.FindById(id)) { }
     }
 
     public class PrescriptionCacheItem : CacheItem<Prescription>
     {
-        private readonly int id;
-
-        public PrescriptionCacheItem(int id) : base(id)
-        {
-            this.id = id;
-        }
-
-        internal override Prescription Load()
-        {
-            return Prescription.FindById(id);
-        }
+        public PrescriptionCacheItem(int id) : base(id, () => Prescription.FindById(id)) { }
     }
 
     public class UserCacheItem : CacheItem<User>
     {
-        private readonly int id;
-
-        public UserCacheItem(int id) : base(id)
-        {
-            this.id = id;
-        }
-
-        internal override User Load()
-        {
-            return User.FindByUserID(id);
-        }
+        public UserCacheItem(int id) : base(id, () => User.FindByUserID(id)) { }
     }
 }
