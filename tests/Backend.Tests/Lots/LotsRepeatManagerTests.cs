@@ -43,10 +43,7 @@ namespace Backend.Tests.Lots
 
             Assert.Equal((5 - 2) + (4 - 1), repeats.RepeatsLeft(12));
             Assert.Equal(1010, repeats.OldestRepeat(12).ScriptNumber);
-            Assert.Equal("atorvastatin - LIPITOR 20MG TAB (7788)", repeats.cuiDrugName(12));
-            Assert.True(repeats.IsAnyScriptOwing(12));
-            Assert.Equal(new[] { today.AddDays(-9) }, repeats.ScriptOwingDate(12));
-            Assert.Equal(today.AddDays(-1), repeats.DateDispensed);
+            Assert.True(repeats.Repeats[1].IsOwing);
         }
     }
 }

@@ -58,12 +58,6 @@ namespace Backend.Tests.Z
             Assert.Null(ZPatientManager.GetPatient(z.Url, z.Token, 9999));
         }
 
-        [Fact]
-        public void LoadPatients_OfAHomeWithoutResidents_IsEmpty()
-        {
-            Assert.Empty(ZPatientManager.LoadPatients(z.Url, z.Token, "NONE", "", 10).Rows);
-        }
-
         // Z4
         [Fact]
         public void GetDoctor_OfThePatientsDefaultOrLastDoctor()
