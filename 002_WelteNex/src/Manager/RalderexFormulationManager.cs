@@ -11,8 +11,8 @@ namespace WelteNex.Manager
 
       
         /// <summary>
-        /// Returns the trimmed name of the first RXPERS type "8" record found from seqnumb =
-        /// rxform. Gives an empty string when nothing is found or on any logged exception.
+        /// Returns the trimmed name of the RXPERS type "8" record with seqnumb = rxform. Gives an
+        /// empty string when nothing is found or on any logged exception.
         /// </summary>
         internal static string GetForm(LegacyDataAccessServiceClient ralderexConn, string rxform)
         {
@@ -35,6 +35,7 @@ namespace WelteNex.Manager
                     new Field { Name = "seqnumb", Value = rxform} }
                 };
 
+                findReq.EndKeyFields = findReq.BeginKeyFields;
                 findResp = ralderexConn.LegacyFindRecords(findReq);
                 if (findResp.Records != null)
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;
@@ -20,7 +21,7 @@ namespace AquariusService.Models
         /// <summary>Ids of the scripts dispensed on or after from.</summary>
         public static Scripts LoadScripts(DateTime from)
         {
-            return Get<Scripts>("scripts?from=" + Uri.EscapeDataString(from.ToString("yyyy-MM-ddTHH:mm:ss")));
+            return Get<Scripts>("scripts?from=" + Uri.EscapeDataString(from.ToString("s", CultureInfo.InvariantCulture)));
         }
 
         /// <summary>Ids of the scripts with a native number above scriptNumber.</summary>

@@ -37,7 +37,7 @@ namespace AquariusService.Models
         {
             string branch = AquariusHelper.BranchId ?? string.Empty;
             string number = scriptNumber.ToString();
-            if (branch == string.Empty || number.Length <= branch.Length || !number.StartsWith(branch))
+            if (number.Length <= branch.Length || !number.StartsWith(branch))
                 return string.Empty;
             return number.Substring(branch.Length);
         }
