@@ -20,7 +20,7 @@ namespace Backend.Tests.Models
         [Fact]
         public void SettingsSetByKeyAreSavedWithThePharmacyAndLoadedBack()
         {
-            var pharmacy = new Pharmacy { Name = "Main St Pharmacy", Phone = "03 9000 0000", PharmacyGuid = Guid.NewGuid() };
+            var pharmacy = new Pharmacy { Name = "Main St Pharmacy", Phone = "03 9000 0000", PharmacyGuid = Guid.NewGuid(), DoseAidSettingsJson = "{\"cassette\":\"A\",\"printer\":\"\"}" };
             pharmacy.SmartSave();
             string folder = Path.GetTempPath();
 
@@ -41,7 +41,8 @@ namespace Backend.Tests.Models
             Assert.Equal("True", reloaded.Get(CommonConsts.SETTING_DAA_COMMUNITY_PATIENT_ONLY));
             Assert.Equal("6", reloaded.Get(CommonConsts.FOIL_MAX_ITEM_PER_BLISTER));
             Assert.Equal("False", reloaded.Get(CommonConsts.PRINT_GENERIC_NAME_FIRST));
-            Assert.NotNull(reloaded.DoseAidConfigurations);
+            Assert.Equal("A", (string)reloaded.DoseAidConfigurations.Settings["cassette"]);
+            Assert.False(reloaded.IsDoseAidSettingComplete());
             reloaded.loadPharmacySetting();
             Assert.Equal("Main St Pharmacy", reloaded.PharmacyName);
         }
