@@ -12,9 +12,7 @@ namespace Castle.ActiveRecord
         /// <summary>Flush when needed and when the scope closes.</summary>
         Auto,
         /// <summary>Never flush: a read-only scope.</summary>
-        Never,
-        /// <summary>As configured (same as Auto here).</summary>
-        Config
+        Never
     }
 
     public class SessionScope : IDisposable
