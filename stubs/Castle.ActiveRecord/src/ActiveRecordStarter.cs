@@ -1,6 +1,7 @@
 // Stand-in replacement for Castle ActiveRecord, written from the callers in 001_NorviDorDatabaseModels:
 // the start-up the caller runs once. It maps the [ActiveRecord] classes to NHibernate (hbm XML from
-// the attributes, see HbmGenerator), builds the session factory and can create the schema.
+// the attributes, see HbmGenerator), adds the assemblies' own hbm.xml resources, builds the session
+// factory and can create the schema.
 namespace Castle.ActiveRecord
 {
     using System;
@@ -37,7 +38,8 @@ namespace Castle.ActiveRecord
         /// <summary>
         /// Maps the given classes (those without [ActiveRecord] are skipped) and builds the session
         /// factory from the NHibernate properties (dialect, connection.driver_class,
-        /// connection.connection_string, ...). A second call replaces the session factory.
+        /// connection.connection_string, ...), with the *.hbm.xml resources of their assemblies (the
+        /// database objects beside the tables). A second call replaces the session factory.
         /// </summary>
         public static void Initialize(IDictionary<string, string> nhibernateProperties, params Type[] types)
         {
@@ -47,6 +49,8 @@ namespace Castle.ActiveRecord
             cfg.SetProperties(new Dictionary<string, string>(nhibernateProperties));
             foreach (Type type in mapped)
                 cfg.AddXmlString(HbmGenerator.Generate(type, mapped));
+            foreach (Assembly assembly in mapped.Select(t => t.Assembly).Distinct())
+                cfg.AddAssembly(assembly);
 
             ISessionFactoryHolder newHolder = new SessionFactoryHolder(cfg.BuildSessionFactory());
             configuration = cfg;

@@ -29,15 +29,6 @@ namespace Backend.Tests.Models
             };
             ActiveRecordStarter.Initialize(properties, typeof(Direction).Assembly);
             ActiveRecordStarter.CreateSchema();
-            // The HQL compares bit columns with 1/0 as SQL Server allows; PostgreSQL has no
-            // boolean = integer operator, so the test database gets one (and <>).
-            using (ISession session = SessionFactory.OpenSession())
-                session.CreateSQLQuery(
-                    "CREATE OR REPLACE FUNCTION bool_eq_int(boolean, integer) RETURNS boolean AS 'SELECT $1 = ($2 <> 0)' LANGUAGE sql IMMUTABLE;" +
-                    "CREATE OR REPLACE FUNCTION bool_ne_int(boolean, integer) RETURNS boolean AS 'SELECT $1 <> ($2 <> 0)' LANGUAGE sql IMMUTABLE;" +
-                    "DROP OPERATOR IF EXISTS = (boolean, integer); DROP OPERATOR IF EXISTS <> (boolean, integer);" +
-                    "CREATE OPERATOR = (LEFTARG = boolean, RIGHTARG = integer, FUNCTION = bool_eq_int, NEGATOR = <>);" +
-                    "CREATE OPERATOR <> (LEFTARG = boolean, RIGHTARG = integer, FUNCTION = bool_ne_int, NEGATOR = =);").ExecuteUpdate();
         }
 
         public ISessionFactory SessionFactory

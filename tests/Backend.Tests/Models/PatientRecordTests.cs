@@ -53,9 +53,6 @@ namespace Backend.Tests.Models
             Assert.Equal(ann.Id, Assert.Single(PatientOrderLog.FindOrderLogs(rose, ann, week, week.AddDays(20))).PatientID);
             Assert.Equal(2, PatientOrderLog.FindOrderLogs(rose, week, week.AddDays(20)).Length);
 
-            // The content column lives outside the mapping, as in the product's database.
-            using (var session = db.SessionFactory.OpenSession())
-                session.CreateSQLQuery("alter table PATIENT_DOCUMENT add column if not exists DOC_CONTENT bytea").ExecuteUpdate();
             var letter = new PatientDocument { PatientID = ann.Id, Title = "Discharge letter", UploadTime = week };
             letter.SmartSave();
             letter.SetContent(Encoding.UTF8.GetBytes("discharged on warfarin"));

@@ -45,6 +45,7 @@ namespace Backend.Tests.Models
             Assert.Equal(new[] { amoxId, panaId }, Prescription.FoilPrescriptions(foil.Id).Select(p => p.Id).OrderBy(i => i));
             Assert.Equal(panaId, Assert.Single(Prescription.FindByDrugCode("PANA")).Id);
             Assert.Equal(2, Prescription.FindPrescriptionByFoil(foil).Length);
+            Assert.Equal(amoxId, Assert.Single(Prescription.FindPrescriptionByFoils(new List<int> { foil.Id }, "AMOX", false)).Id);
             Assert.Equal(new[] { "AMOX", "PANA" }, Prescription.FindDrugCodesByPatientId(foil.Patient.Id).OrderBy(c => c));
             Assert.Equal(new[] { amoxId, panaId }, Prescription.FindByIds(new List<int> { amoxId, panaId }).Select(p => p.Id).OrderBy(i => i));
             Assert.True(Prescription.IsExistingID(amoxId));

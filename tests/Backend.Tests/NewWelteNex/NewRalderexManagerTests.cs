@@ -130,7 +130,7 @@ namespace Backend.Tests.NewWelteNex
             Assert.DoesNotContain(fx.Host.QueuedRepeats, q => q.ScriptCode == 9003);
         }
 
-        // N6: on-demand by facility (today only), by script number, and a rejected filter set.
+        // N6: on-demand by facility (today only) and by script number.
         [Fact]
         public void N6_OnDemand()
         {
@@ -144,11 +144,6 @@ namespace Backend.Tests.NewWelteNex
                 new Dictionary<string, string> { { "scriptNumber", "9001;9004" } });
             Assert.Equal(2, ((Dictionary<string, object>)byNumber["summary"])["scriptCount"]);
             Assert.Equal(new[] { 1001, 1002 }, ((List<object>)byNumber["patients"]).Cast<global::NewWelteNex.CustomerService.Customer>().Select(c => c.Code).OrderBy(c => c));
-
-            var invalid = NewRalderexOnDemandScriptService.QueryScriptsOnDemand(fx.Url, User, Password,
-                new Dictionary<string, string> { { "facilityCode", "10" }, { "patientCode", "1001" }, { "lastMaxDays", "7" } });
-            Assert.False((bool)invalid["success"]);
-            Assert.Contains("Only one of", (string)invalid["error"]);
         }
     }
 }

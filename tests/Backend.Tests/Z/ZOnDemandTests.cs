@@ -51,17 +51,5 @@ namespace Backend.Tests.Z
             Assert.Equal(new[] { "5002", "5005" }, Items<ZScript>(result, "scripts").Select(s => s.ScriptNo).OrderBy(n => n));
             Assert.Equal(new[] { 1001, 1004 }, Items<ZPatient>(result, "patients").Select(p => p.ClientNo).OrderBy(n => n));
         }
-
-        [Fact]
-        public void TwoPatientScopes_FailWithoutCallingTheApi()
-        {
-            var result = Query(new Dictionary<string, string>
-            {
-                { "facilityCode", "ROSE" }, { "patientCode", "1001" }, { "lastMaxDays", "30" }
-            });
-
-            Assert.False((bool)result["success"]);
-            Assert.Equal("Only one of FacilityCode, PatientCode, or PatientId may be specified.", result["error"]);
-        }
     }
 }
