@@ -189,10 +189,10 @@ namespace NorviDor.DatabaseModels
             get
             {
                 bool result = false;
+                doNotCrashMeds.Clear();
 
-                // Each read rescans every foil and appends every do-not-crush drug name to
-                // doNotCrashMeds, so repeated reads add the same names again. The setter's stored
-                // value is never consulted here.
+                // Each read rescans every foil and gathers every do-not-crush drug name into
+                // doNotCrashMeds afresh. The setter's stored value is never consulted here.
                 foreach (Foil foil in foils)
                 {
                     foreach (Prescription p in foil.Prescriptions)
@@ -1513,10 +1513,9 @@ namespace NorviDor.DatabaseModels
 
                 var modDate = o[9].ToString();
 
-                // History rows are skipped when their key matches a current-prescription row
-                // already listed. The key is built from the patient id and the history State
-                // column (o[9]), not from the modification date.
-                if (keyArr.Contains(string.Format("{0}_{1}", id, modDate)))
+                // History rows are skipped when their key matches a row already listed. The key is
+                // built, as CompareKey is, from the patient id and the action the State (o[9]) gives.
+                if (keyArr.Contains(string.Format("{0}_{1}", id, modDate == "N" ? "Add" : modDate == "U" ? "Changed" : modDate == "D" ? "Deleted" : "")))
                     continue;
 
                 p = new PatientData();

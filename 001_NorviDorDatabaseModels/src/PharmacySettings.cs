@@ -57,12 +57,11 @@ namespace NorviDor.DatabaseModels
         }
 
         /// <summary>
-        /// Looks up by ID, not by the PharmacyId column, so it only finds settings whose ID equals
-        /// the pharmacy's id.
+        /// Looks up by the PharmacyId column, so it finds the settings of the pharmacy with that id.
         /// </summary>
         public static PharmacySettings FindByPharmacyId(int pharmacyId)
         {
-            return (PharmacySettings)ActiveRecordMediator.FindFirst(typeof(PharmacySettings), Restrictions.Eq("ID", pharmacyId));
+            return (PharmacySettings)ActiveRecordMediator.FindFirst(typeof(PharmacySettings), Restrictions.Eq("Pharmacy.ID", pharmacyId));
         }
 
         public static PharmacySettings FindByPharmacy(Pharmacy pharmacy)
@@ -76,13 +75,13 @@ namespace NorviDor.DatabaseModels
         public static bool IsExistingID(int id)
         {
             var qtext = string.Format("select 1 from PharmacySettings p where p.ID = {0}", id);
-            var q = new SimpleQuery<object[]>(typeof(PharmacySettings), qtext);
+            var q = new SimpleQuery<object>(typeof(PharmacySettings), qtext);
             var rs = q.Execute();
 
             var result = false;
             if (rs.Length > 0)
             {                
-                result = rs[0].Length > 0;
+                result = true;
             }
 
             return result;

@@ -655,6 +655,7 @@ namespace NorviDor.DatabaseModels
             p.OnDose7 = this.OnDose7;
             p.OnDose8 = this.OnDose8;
             p.FreqXDate = this.FreqXDate;
+            p.FreqXWeek = this.FreqXWeek;
             p.Unit = this.Unit;
             p.Notes = this.Notes;
             return p;

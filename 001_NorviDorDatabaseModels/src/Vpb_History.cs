@@ -87,6 +87,9 @@ namespace NorviDor.DatabaseModels
             Note = h.Note;
             PackType = h.PackType;
             PrescriptionId = h.PrescriptionId;
+            IsUnitDose = h.IsUnitDose;
+            PackEndDateOnWeek = h.PackEndDateOnWeek;
+            DrugScannedSameGenericAsThePackedOne = h.DrugScannedSameGenericAsThePackedOne;
         }
                 
         [PrimaryKey(PrimaryKeyType.Assigned, "VPB_HISTORY_ID")]
@@ -226,7 +229,7 @@ namespace NorviDor.DatabaseModels
 
         public string Revert
         {
-            get { if (DateReverted.Year < 1900) return "Revert"; else return "N/A"; }          
+            get { if (DateReverted.Year <= 1900) return "Revert"; else return "N/A"; }          
         }
 
         public bool HasReverted

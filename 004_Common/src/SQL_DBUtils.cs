@@ -24,7 +24,7 @@ public class SQL_DBUtils
     static readonly string[] TypeWithoutSize =
         new[] {
            "int", "smallint", "bit", "tinyint",
-           "float", "timestamp", "image", "datetime", "text"                 
+           "float", "timestamp", "image", "datetime", "date", "text"                 
         };
 
     /// <summary>

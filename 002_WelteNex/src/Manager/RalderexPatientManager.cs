@@ -394,8 +394,7 @@ namespace WelteNex.Manager
         }
 
         /// <summary>
-        /// Same as the overload above, but stores the caller's facilityCode and leaves
-        /// MedicareExpiry unset.
+        /// Same as the overload above, but stores the caller's facilityCode.
         /// </summary>
         private static RalderexPatient populatePatient(Record record, string facilityCode)
         {
@@ -435,6 +434,7 @@ namespace WelteNex.Manager
                 RepatNo = mUtils.ToZ(notesfield_09, 35, 49),
                 DoctorCode = mUtils.ToZ(notesfield_05, 40, 49).Trim(),
                 Status = mUtils.ToZ(notesfield_07, 0, 1) == "05" ? "X" : "A",
+                MedicareExpiry = mUtils.ToZ(notesfield_07, 25, 34),
             };
 
             return ralderexPatient;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Text;
 using Common;
@@ -66,6 +67,19 @@ namespace Backend.Tests.Common
             Assert.Equal("H", ConvertStatusTracking.GetStatus("OnHold"));
             Assert.Equal("", ConvertStatusTracking.GetStatus("active"));
             Assert.Equal("5001,5002", " 5001,\t5002 \r\n".RemoveWhitespace());
+        }
+
+        [Fact]
+        public void CreateTableGivesASizeOnlyToSizedTypes()
+        {
+            var table = new DataTable();
+            foreach (string column in new[] { "NAME", "TYPE", "LENGTH", "NOTNULL", "DEFAULT" })
+                table.Columns.Add(column);
+            table.Rows.Add("ORDERED", "DATE", "4", "0", "");
+            table.Rows.Add("CODE", "CHAR", "10", "1", "");
+            string sql = SQL_DBUtils.GenCreateTableQuery(new List<DataCell>(), "ORDERS", table, null);
+            Assert.StartsWith("CREATE TABLE ORDERS (ORDERED date ,", sql.Replace("  ", " "));
+            Assert.Contains("CODE char(10) NOT NULL", sql);
         }
     }
 }

@@ -149,6 +149,11 @@ namespace Backend.Tests.Models
             PatientData onDrug = Assert.Single(Patient.FindPatientsOnThisDrugForMYDA(rose.Id, "m2pan", false, true));
             Assert.Equal(ann.Id, onDrug.Id);
             Assert.Equal("Take M2PAN", onDrug.Telephone);
+            // Two history rows of the drug: the N row repeats the profile's Add, the U row is new.
+            var pan = new Prescription { Foil = new Foil { Patient = ann, Label = "Foil 1" }, DrugCode = "M2PAN" };
+            MedChangeHistory.Save(null, pan, MedChangeHistory.NEW, "", null);
+            MedChangeHistory.Save(pan, pan, MedChangeHistory.UPDATE, "", null);
+            Assert.Equal(new[] { "Add", "Changed" }, Patient.FindPatientsOnThisDrugForMYDA(rose.Id, "m2pan", false, false).Select(p => p.Action).OrderBy(a => a));
             Assert.Equal(new[] { "RC", "OL" }, Patient.FindFacilityDisPenseCodeByPatientId(new List<int> { ann.Id, dee.Id }).OrderBy(p => p.Id).Select(p => p.Facility.DispenseCode));
         }
 
@@ -201,8 +206,10 @@ namespace Backend.Tests.Models
             ann.SmartSave();
             Prescription ceased = Med("M2WAR", "P", 1);
             ceased.ShortcourseEnd = DateTime.Today.AddDays(-2);
+            Prescription whole = Med("M2ASP", "P", 1);
+            whole.DoNotCrush = 1;
             NewFoil(ann, "Foil 1", Med("M2PAN", "P", 1), Med("M2PAR", "W", 2), ceased);
-            NewFoil(ann, "Foil 2", Med("M2PAN", "U", 0, 1));
+            NewFoil(ann, "Foil 2", Med("M2PAN", "U", 0, 1), whole);
 
             new Drug { Code = "M2PAR", Name = "Paracetamol 500mg", Genname = "paracetamol" }.SmartSave();
             using (new SessionScope(FlushAction.Never))
@@ -214,6 +221,8 @@ namespace Backend.Tests.Models
                 Assert.Equal(new[] { "P", "U" }, p.GetDrugsInProfile("M2PAN").Select(d => d.PackType).OrderBy(t => t));
                 Assert.Equal("M2PAR", p.GetDrugInProfile("M2PAR").DrugCode);
                 Assert.Null(p.GetDrugInProfile("NOSUCH"));
+                Assert.True(p.HasNotToBeCrushedMed && p.HasNotToBeCrushedMed);
+                Assert.Equal(whole.zDrugName3 + Environment.NewLine, p.DoNotCrushMedications);
             }
             Assert.Equal("Take M2PAR", Patient.GetDrugDirection(new QuickDispense { SolreniaPatientID = 77, DrugCode = "M2PAR" }, pharmacy));
             Assert.Equal("", Patient.GetDrugDirection(new QuickDispense { SolreniaPatientID = 78, DrugCode = "M2PAR" }, pharmacy));

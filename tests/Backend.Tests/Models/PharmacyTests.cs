@@ -46,6 +46,13 @@ namespace Backend.Tests.Models
             found.SmartSave();
             Assert.Equal("{\"cassette\":\"B\"}", Pharmacy.FindByGuid(guid).DoseAidSettingsJson);
             Assert.Equal(settings.ID, PharmacySettings.FindByPharmacy(found).ID);
+            Assert.True(PharmacySettings.IsExistingID(settings.ID));
+            Assert.False(PharmacySettings.IsExistingID(0));
+            // A row of no pharmacy between the two, so that no settings ID can follow its pharmacy's id.
+            new PharmacySettings().SmartSave();
+            new PharmacySettings { Pharmacy = legacy }.SmartSave();
+            Assert.Equal(id, PharmacySettings.FindByPharmacyId(id).Pharmacy.ID);
+            Assert.Equal(legacy.ID, PharmacySettings.FindByPharmacyId(legacy.ID).Pharmacy.ID);
         }
     }
 }

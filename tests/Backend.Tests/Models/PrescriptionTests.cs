@@ -71,6 +71,9 @@ namespace Backend.Tests.Models
             Assert.Equal(start.AddDays(14), p.CalculateStartDate(start.AddDays(1)));
             Assert.Equal("M._._._._._._.", p.WeekdaysDescription(start));
             Assert.Equal("Every 2 weeks", p.FrequencyDescription);
+            Prescription copy = p.Clone();
+            Assert.Equal("Every 2 weeks", copy.FrequencyDescription);
+            Assert.False(copy.HasPackDay(start.AddDays(7), start.AddDays(14)));
             Assert.False(p.hasExpiredOrCeasedOnThisDay(start.AddDays(60)));
             Assert.True(p.hasExpiredOrCeasedOnThisDay(start.AddDays(61)));
             Assert.True(p.hasExpiredOrCeasedOnThisDay(start.AddDays(-1)));

@@ -85,12 +85,21 @@ namespace Backend.Tests.Models
             VPB_History reread = VPB_History.FindById(packed.Id);
             Assert.Equal("EXCEL", reread.ImportSource);
             Assert.Equal(9, reread.UpdateUserID);
+            Assert.False(reread.HasReverted);
+            Assert.Equal("Revert", reread.Revert);
             Assert.Equal(new[] { "VPB-ASP" }, VPB_History.HistoriesByIds(new List<int> { packed.Id, added.Id }).Select(h => h.DrugCode).Distinct());
 
             VPB_History[] report = VPB_History.PatientBalanceHistories(pat.Id, "VPB-ASP", DateTime.Today, DateTime.Today, true);
             Assert.Equal("Opening Balance", report[0].Note);
             Assert.Equal(new[] { 28.0, -1, -1, 3 }, report.Skip(1).OrderBy(h => h.Id).Select(h => h.Qty));
             Assert.Equal(29, VPB_History.PatientBalanceHistories(pat.Id, "VPB-ASP", DateTime.Today.AddDays(1), DateTime.Today.AddDays(1), true)[0].Qty);
+
+            packed.IsUnitDose = true;
+            packed.DrugScannedSameGenericAsThePackedOne = "VPB-ASP2";
+            var copy = new VPB_History(packed);
+            Assert.True(copy.IsUnitDose);
+            Assert.Equal(packed.PackEndDateOnWeek, copy.PackEndDateOnWeek);
+            Assert.Equal("VPB-ASP2", copy.DrugScannedSameGenericAsThePackedOne);
         }
     }
 }

@@ -38,9 +38,11 @@ namespace Backend.Tests.WelteNex
             var all = RalderexPatientManager.LoadAllNhPatients(fx.Client, Pharmacy);
             Assert.Equal(new[] { "7", "9", "10" }, Column(all, "PNUMBER"));
             Assert.Equal(new[] { "OAKS", "OAKS", "PINES" }, Column(all, "PNURSECODE"));
+            Assert.Equal(new[] { "05/2026", "07/2027", "01/2026" }, Column(all, "MedicareExpiryDate").Select(e => e.Trim()));
 
             var oaks = RalderexPatientManager.LoadPatients(fx.Client, Pharmacy, "oaks", "", 10);
             Assert.Equal(new[] { "7", "9" }, Column(oaks, "PNUMBER"));
+            Assert.Equal("05/2026", oaks.Rows[0]["MedicareExpiryDate"].ToString().Trim());
             var byName = RalderexPatientManager.LoadPatients(fx.Client, Pharmacy, "oaks", "smi", 10);
             Assert.Equal(new[] { "Smith" }, Column(byName, "PSURNAME"));
             var pines = RalderexPatientManager.LoadAllNhPatientsByFacilities(fx.Client, Pharmacy, new List<string> { "PINES" });
