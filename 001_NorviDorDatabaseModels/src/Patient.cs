@@ -1513,11 +1513,6 @@ namespace NorviDor.DatabaseModels
 
                 var modDate = o[9].ToString();
 
-                // History rows are skipped when their key matches a row already listed. The key is
-                // built, as CompareKey is, from the patient id and the action the State (o[9]) gives.
-                if (keyArr.Contains(string.Format("{0}_{1}", id, modDate == "N" ? "Add" : modDate == "U" ? "Changed" : modDate == "D" ? "Deleted" : "")))
-                    continue;
-
                 p = new PatientData();
                 p.Id = id;
                 p.Title = o[1].ToZ();
@@ -1540,6 +1535,10 @@ namespace NorviDor.DatabaseModels
                 else
                     p.Action = ""; //possibly crashed records
                 p.PharmacyGuid = o[10].ToGuid();
+
+                // History rows are skipped when their key (patient id and action) matches a row already listed.
+                if (keyArr.Contains(p.CompareKey))
+                    continue;
 
                 list.Add(p);
 
