@@ -681,8 +681,8 @@ namespace NorviDor.DatabaseModels
         {
             string sql = "select f.Id, f.Code, f.Name, f.Genname, f.Supplier, f.Strength, f.Formulation from Drug f where ";
             List<object> args = new List<object>();
-            // Name and generic name filters are joined with OR; with both empty, the query ends in
-            // "where" with nothing after it.
+            // Name and generic name filters are joined with OR; with both empty, every drug
+            // matches.
             if (!string.IsNullOrEmpty(dName))
             {
                 sql += "upper(f.Name) like ?";
@@ -696,6 +696,10 @@ namespace NorviDor.DatabaseModels
             {
                 sql += "upper(f.Genname) like ?";
                 args.Add(string.Format("%{0}%", genName.ToUpper()));
+            }
+            if (string.IsNullOrEmpty(dName) && string.IsNullOrEmpty(genName))
+            {
+                sql += "1 = 1";
             }
             object[][] d = new SimpleQuery<object[]>(typeof(Drug), sql, args.ToArray()).Execute();
 

@@ -46,6 +46,7 @@ namespace Backend.Tests.Models
 
             Assert.Equal(new[] { "Panadol", "Panamax" }, Drug.FindByNames("pana", "").Select(d => d.Name).OrderBy(n => n));
             Assert.Equal(new[] { "F1", "F2", "F3" }, Drug.FindByNames("vento", "PARA").Select(d => d.Code).OrderBy(c => c));
+            Assert.Equal(3, Drug.FindByNames("", null).Length);
             Assert.Equal(new[] { "F1", "F2" }, Drug.FindByName("%PARA%").Select(d => d.Code));
             Assert.Equal(new[] { "F1", "F2" }, Drug.FindByNameFromTablets("%").Select(d => d.Code));
             Assert.Equal(new[] { "paracetamol" }, Drug.FindByGenericName("PARA%"));
