@@ -100,14 +100,14 @@ namespace NorviDor.DatabaseModels
                 return (DrugRankingLocation)FindFirst(typeof(DrugRankingLocation), Restrictions.Eq("PackingBayId", PackBayId), Restrictions.Eq("Location", location), Restrictions.Eq("IsArchive", false));
         }
         /// <summary>
-        /// Archived locations come back as null just like missing ones. Any null result from
-        /// FindByPrimaryKey would throw on the IsArchive check.
+        /// Archived locations come back as null just like missing ones. A missing row gives a
+        /// null result from FindByPrimaryKey, which is returned as is.
         /// </summary>
         public static DrugRankingLocation GetById(int Id)
         {
-            var res = (DrugRankingLocation)FindByPrimaryKey(typeof(DrugRankingLocation), Id);
+            var res = (DrugRankingLocation)FindByPrimaryKey(typeof(DrugRankingLocation), Id, false);
 
-            if (res.IsArchive) return null;
+            if (res == null || res.IsArchive) return null;
 
             return res;
         }
@@ -179,6 +179,8 @@ namespace NorviDor.DatabaseModels
                         StockLevelHistory origStockHistory = StockLevelHistories.ToList().FirstOrDefault(x => x.StockHistoryId == historyId);
                         if (origStockHistory == null)
                             throw new Exception("Can't find stock history with Id: " + historyId);
+                        if (origStockHistory.DateReverted != null)
+                            throw new Exception("Stock history with Id: " + historyId + " has already been reverted");
 
                         // A negative adjustment is clamped to 0 here and saved in that form by
                         // Update, so reverting a removal leaves the balance unchanged.

@@ -68,11 +68,13 @@ namespace Backend.Tests.Models
             Assert.Equal(10, DrugRankingLocation.GetById(shelf.DrugRankingId).Quantity);
             shelf.CreateStockHistory(2, "delivery", "IN", user);
             Assert.ThrowsAny<Exception>(() => shelf.RevertStockHistory(wrong.StockHistoryId + 100, user));
+            Assert.ThrowsAny<Exception>(() => shelf.RevertStockHistory(wrong.StockHistoryId, user));
 
             DrugRankingLocation found = DrugRankingLocation.GetRankingLocationByDrugCode(7, "S1");
             Assert.Equal(12, found.Quantity);
             Assert.True(StockLevelHistory.GetById(wrong.StockHistoryId).IsReverted);
             Assert.Null(DrugRankingLocation.GetRankingLocationByLocation(7, "A2"));
+            Assert.Null(DrugRankingLocation.GetById(shelf.DrugRankingId + 100));
             Assert.Equal("S2", DrugRankingLocation.GetRankingLocationByLocation(7, "A2", true).DrugCode);
             Assert.Single(DrugRankingLocation.GetRankingLocationByPackBayId(7));
             Assert.Equal(2, DrugRankingLocation.GetRankingLocationByPackBayIdIncludeArchived(7).Length);
