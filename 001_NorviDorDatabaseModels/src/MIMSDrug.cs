@@ -188,30 +188,41 @@ namespace NorviDor.DatabaseModels
             var q = String.Format(@"select productcode, mancode, formcode, packcode, 
  itemcode, productname, form, nominalstrength, strengthunitcode, acsort from MIMSDrug 
  where productname || ' ' || nominalstrength || ' ' || strengthunitcode = '{0}'", dname.Replace("'", "''"));
-            IDbConnection dbManager = ActiveRecordMediator.GetSessionFactoryHolder().CreateSession(typeof(ActiveRecordBase)).Connection;
-            var dbCmd = dbManager.CreateCommand();
-            dbCmd.CommandText = q;
-            IDataReader reader = dbCmd.ExecuteReader();
-            while (reader.Read())
+            var session = ActiveRecordMediator.GetSessionFactoryHolder().CreateSession(typeof(ActiveRecordBase));
+            IDbConnection dbManager = null;
+            IDbCommand dbCmd = null;
+            IDataReader reader = null;
+            try
             {
-                MIMSDrug ds = new MIMSDrug();
-                // The GetString and GetInt32 calls throw on a NULL column, so every selected
-                // column must hold a value.
-                ds.productcode = reader.GetString(0);
-                ds.mancode = reader.GetString(1);
-                ds.formcode = reader.GetInt32(2);
-                ds.packcode = reader.GetInt32(3);
-                ds.itemcode = reader.GetInt32(4);
-                ds.productname = reader.GetString(5);
-                ds.form = reader.GetString(6);
-                ds.nominalstrength = reader.GetString(7);
-                ds.strengthunitcode = reader.GetString(8);
-                ds.acsort = reader.GetInt32(9);
-                result.Add(ds);
+                dbManager = session.Connection;
+                dbCmd = dbManager.CreateCommand();
+                dbCmd.CommandText = q;
+                reader = dbCmd.ExecuteReader();
+                while (reader.Read())
+                {
+                    MIMSDrug ds = new MIMSDrug();
+                    // The GetString and GetInt32 calls throw on a NULL column, so every selected
+                    // column must hold a value.
+                    ds.productcode = reader.GetString(0);
+                    ds.mancode = reader.GetString(1);
+                    ds.formcode = reader.GetInt32(2);
+                    ds.packcode = reader.GetInt32(3);
+                    ds.itemcode = reader.GetInt32(4);
+                    ds.productname = reader.GetString(5);
+                    ds.form = reader.GetString(6);
+                    ds.nominalstrength = reader.GetString(7);
+                    ds.strengthunitcode = reader.GetString(8);
+                    ds.acsort = reader.GetInt32(9);
+                    result.Add(ds);
+                }
             }
-            reader.Close();
-            dbCmd.Dispose();
-            dbManager.Dispose();
+            finally
+            {
+                if (reader != null) reader.Close();
+                if (dbCmd != null) dbCmd.Dispose();
+                if (dbManager != null) dbManager.Dispose();
+                ActiveRecordMediator.GetSessionFactoryHolder().ReleaseSession(session);
+            }
             return result;
         }
     }
