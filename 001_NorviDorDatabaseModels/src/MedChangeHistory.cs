@@ -260,10 +260,21 @@ namespace NorviDor.DatabaseModels
         public static void DeletePatientChanges(Patient p)
         {
             string sq = "delete from MedChangeHistory p where p.HIST_PATID =  " + p.Id;
-            var dbManager = ActiveRecordMediator.GetSessionFactoryHolder().CreateSession(typeof(ActiveRecordBase));
-            var dbCmd = dbManager.Connection.CreateCommand();
-            dbCmd.CommandText = sq;
-            dbCmd.ExecuteNonQuery();
+            var holder = ActiveRecordMediator.GetSessionFactoryHolder();
+            var dbManager = holder.CreateSession(typeof(ActiveRecordBase));
+            try
+            {
+                using (var dbCmd = dbManager.Connection.CreateCommand())
+                {
+                    dbCmd.CommandText = sq;
+                    dbCmd.ExecuteNonQuery();
+                }
+            }
+            finally
+            {
+                // Inside a SessionScope the session is the scope's and stays open.
+                holder.ReleaseSession(dbManager);
+            }
         }
 
         public string zState
