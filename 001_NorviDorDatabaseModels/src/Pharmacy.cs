@@ -114,10 +114,14 @@ namespace NorviDor.DatabaseModels
                     if (this.PPPSettings != null)
                     {
                         System.Text.Encoding enc = System.Text.Encoding.GetEncoding("utf-8");
-                        // Caching the decoded text here means a later SmartSave copies it into the
-                        // settings row.
-                        this.pppSettingsJson = enc.GetString(this.PPPSettings);
-                        return this.pppSettingsJson;
+                        // When no text is pending, caching the decoded text here means a later
+                        // SmartSave copies it into the settings row.
+                        string stored = enc.GetString(this.PPPSettings);
+                        if (string.IsNullOrEmpty(this.pppSettingsJson))
+                        {
+                            this.pppSettingsJson = stored;
+                        }
+                        return stored;
                     }
 
                     if (!string.IsNullOrEmpty(this.pppSettingsJson))
@@ -128,13 +132,24 @@ namespace NorviDor.DatabaseModels
                     return string.Empty;
                 }
 
-                // When a settings row exists but holds no PPP data, returns empty without checking
-                // PPP_CONFIG. This differs from the DoseAid getter.
+                // When a settings row exists but holds no PPP data, falls back to PPP_CONFIG, as
+                // the DoseAid getter does.
                 if (_pppSettings.PPPSettingsJson != null)
                 {
                     System.Text.Encoding enc = System.Text.Encoding.GetEncoding("utf-8");
                     this.pppSettingsJson = enc.GetString(_pppSettings.PPPSettingsJson);
                     return this.pppSettingsJson;
+                }
+
+                if (this.PPPSettings != null)
+                {
+                    System.Text.Encoding enc = System.Text.Encoding.GetEncoding("utf-8");
+                    string stored = enc.GetString(this.PPPSettings);
+                    if (string.IsNullOrEmpty(this.pppSettingsJson))
+                    {
+                        this.pppSettingsJson = stored;
+                    }
+                    return stored;
                 }
 
                 return string.Empty;

@@ -39,6 +39,13 @@ namespace Backend.Tests.Models
             Assert.Equal("{\"cassette\":\"A\"}", found.DoseAidSettingsJson);
             Assert.Equal("{\"ppp\":2}", Pharmacy.FindById("OTP2").PPPSettingsJson);
             Assert.Equal("", Pharmacy.FindById("OTP2").DoseAidSettingsJson);
+            // Reading the legacy settings does not undo an edit that is not saved yet.
+            var hill = new Pharmacy { Name = "Hill St Pharmacy", PharmacyID = "HSP3", PPPSettings = Encoding.UTF8.GetBytes("{\"ppp\":3}") };
+            hill.SmartSave();
+            hill.PPPSettingsJson = "{\"ppp\":4}";
+            Assert.Equal("{\"ppp\":3}", hill.PPPSettingsJson);
+            hill.SmartSave();
+            Assert.Equal("{\"ppp\":4}", Pharmacy.FindById("HSP3").PPPSettingsJson);
             PharmacySettings settings = PharmacySettings.FindByPharmacy(found);
             Assert.Equal("{\"ppp\":1}", Encoding.UTF8.GetString(settings.PPPSettingsJson));
 
@@ -51,6 +58,8 @@ namespace Backend.Tests.Models
             // A row of no pharmacy between the two, so that no settings ID can follow its pharmacy's id.
             new PharmacySettings().SmartSave();
             new PharmacySettings { Pharmacy = legacy }.SmartSave();
+            // A settings row without PPP settings leaves the legacy ones readable.
+            Assert.Equal("{\"ppp\":2}", Pharmacy.FindById("OTP2").PPPSettingsJson);
             Assert.Equal(id, PharmacySettings.FindByPharmacyId(id).Pharmacy.ID);
             Assert.Equal(legacy.ID, PharmacySettings.FindByPharmacyId(legacy.ID).Pharmacy.ID);
         }
