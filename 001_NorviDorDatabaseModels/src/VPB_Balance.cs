@@ -985,6 +985,10 @@ namespace NorviDor.DatabaseModels
         {
             try
             {
+                if (drugCode == Consts.UNKNOWN_DRUG_CODE)
+                {
+                    return;
+                }
                 int maxId = 0;
                 double qtyBalance = 0;
                 string hql = $@"select MAX(VPB_HISTORY_ID) from VPB_HISTORY WHERE 
@@ -1019,8 +1023,8 @@ AND DATEPART(YEAR, DATE_REVERTED) <= 1900 AND VPB_HISTORY_ID >= {maxId}";
 
 
                 // This updates every VPB_BALANCE row for the patient and drug code, whatever its
-                // DRUG_NAME. For the unknown drug code that means all such rows get the same
-                // total.
+                // DRUG_NAME. The unknown drug code is skipped above, because its rows are told
+                // apart by name.
                 string sqlUpdate = $@"UPDATE VPB_BALANCE  SET BALANCE_QTY = {qtyBalance} WHERE PAT_NUM = {patientId} AND DRUG_CODE = '{EscapeSqlLiteral(drugCode)}'";
                 command2.CommandText = sqlUpdate;
                 command2.ExecuteNonQuery();
