@@ -47,7 +47,7 @@ namespace WelteNex.Manager
 
             findResp = ralderexConn.LegacyFindRecords(findReq);
 
-            if (findResp.Records.Any())
+            if (findResp.Records != null && findResp.Records.Any())
                 result = mUtils.ToZ(findResp.Records[0], "seqnumb");
             return result;
         }
@@ -82,10 +82,11 @@ namespace WelteNex.Manager
 
             findResp = ralderexConn.LegacyFindRecords(findReq);
 
-            foreach (var rec in findResp.Records)
-            {
-                result.Add(mUtils.ToZ(rec, "seqnumb"), mUtils.ToZ(rec, "rcode").Trim());
-            }
+            if (findResp.Records != null)
+                foreach (var rec in findResp.Records)
+                {
+                    result.Add(mUtils.ToZ(rec, "seqnumb"), mUtils.ToZ(rec, "rcode").Trim());
+                }
             return result;
         }
     }
