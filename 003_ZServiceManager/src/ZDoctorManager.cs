@@ -23,8 +23,8 @@ namespace ZService.Manager
             {
                 // Picks the patient's default doctor, falling back to the last doctor when no
                 // default is set. The join matches either id, so a patient with two different
-                // doctors yields two rows, and only the first row is kept below.
-                string sql = string.Format("select rtrim(replace(convert(varchar(50),d.DoctorID), '-', '')) DRCODE\r\n, d.Surname DRSNAME\r\n, d.FirstName DRFNAME\r\n, d.Address DRADDRESS\r\n, '' DRSUBURB\r\n, '' DRPOSTCODE\r\n, d.PhoneNo DRPHONENO\r\n, d.FaxNo DRFAXNO\r\n, d.MobileNo DRMOBILE\r\n, d.PrescriberNo DRPRESCTYP\r\n, '' DRPRESCNO\r\n, case when p.DefaultDoctorID is null then p.LastDoctorID else p.DefaultDoctorID end DefaultDoctorID\r\n,d.DoctorID DOCTORID\r\nfrom Clients p left join Doctors d \r\non (p.DefaultDoctorId = d.DoctorID or p.LastDoctorID = d.DoctorID)  where p.No = {0}", patNum.ToString());
+                // doctors yields two rows; the default doctor's row is ordered first and kept below.
+                string sql = string.Format("select rtrim(replace(convert(varchar(50),d.DoctorID), '-', '')) DRCODE\r\n, d.Surname DRSNAME\r\n, d.FirstName DRFNAME\r\n, d.Address DRADDRESS\r\n, '' DRSUBURB\r\n, '' DRPOSTCODE\r\n, d.PhoneNo DRPHONENO\r\n, d.FaxNo DRFAXNO\r\n, d.MobileNo DRMOBILE\r\n, d.PrescriberNo DRPRESCTYP\r\n, '' DRPRESCNO\r\n, case when p.DefaultDoctorID is null then p.LastDoctorID else p.DefaultDoctorID end DefaultDoctorID\r\n,d.DoctorID DOCTORID\r\nfrom Clients p left join Doctors d \r\non (p.DefaultDoctorId = d.DoctorID or p.LastDoctorID = d.DoctorID)  where p.No = {0}\r\norder by case when d.DoctorID = p.DefaultDoctorID then 0 else 1 end", patNum.ToString());
 
 
                 SqlCommand command = zconn.CreateCommand();
