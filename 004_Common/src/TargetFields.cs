@@ -36,14 +36,16 @@ namespace Common
         public static TargetFields LoadFields(SqlConnection conn)
         {
             TargetFields fields = new TargetFields();
+            SqlCommand dbCmd = null;
+            SqlDataReader dr = null;
             try
             {
                 string sqlCmd = @"select TABLE_NAME, COLUMN_NAME, DATA_TYPE, CHARACTER_MAXIMUM_LENGTH, IS_NULLABLE, COLUMN_DEFAULT
 from information_schema.columns a
 ORDER BY TABLE_NAME, COLUMN_NAME";
-                SqlCommand dbCmd = conn.CreateCommand();
+                dbCmd = conn.CreateCommand();
                 dbCmd.CommandText = sqlCmd;
-                SqlDataReader dr = dbCmd.ExecuteReader();
+                dr = dbCmd.ExecuteReader();
                 while (dr.Read())
                 {
                     DbField fld = new DbField();
@@ -73,6 +75,13 @@ ORDER BY TABLE_NAME, COLUMN_NAME";
             {
                 logger.Error(exc);
             }
+            finally
+            {
+                if (dr != null)
+                    dr.Dispose();
+                if (dbCmd != null)
+                    dbCmd.Dispose();
+            }
             return fields;
         }
         /// <summary>
@@ -82,14 +91,16 @@ ORDER BY TABLE_NAME, COLUMN_NAME";
         public static TargetFields LoadFields(IDbConnection conn)
         {
             TargetFields fields = new TargetFields();
+            IDbCommand dbCmd = null;
+            IDataReader dr = null;
             try
             {
                 string sqlCmd = @"select TABLE_NAME, COLUMN_NAME, DATA_TYPE, CHARACTER_MAXIMUM_LENGTH, IS_NULLABLE, COLUMN_DEFAULT
 from information_schema.columns a
 ORDER BY TABLE_NAME, COLUMN_NAME";
-                IDbCommand dbCmd = conn.CreateCommand();
+                dbCmd = conn.CreateCommand();
                 dbCmd.CommandText = sqlCmd;
-                IDataReader dr = dbCmd.ExecuteReader();
+                dr = dbCmd.ExecuteReader();
                 while (dr.Read())
                 {
                     DbField fld = new DbField();
@@ -114,6 +125,13 @@ ORDER BY TABLE_NAME, COLUMN_NAME";
             catch (Exception exc)
             {
                 logger.Error(exc);
+            }
+            finally
+            {
+                if (dr != null)
+                    dr.Dispose();
+                if (dbCmd != null)
+                    dbCmd.Dispose();
             }
             return fields;
         }
