@@ -119,24 +119,30 @@ namespace SyriVia
             cmd.Parameters.Add("ncode", OleDbType.VarChar).Value = ncode;
 
             OleDbDataReader dr = cmd.ExecuteReader();
-            if (dr.Read())
+            try
             {
-                // GetString throws on a NULL column, so every name and time slot column must hold
-                // a value for the read to succeed.
-                fac.Code = dr.GetString(0);
-                fac.Name = dr.GetString(1);
-                fac.TimeSlot1 = dr.GetString(2);
-                fac.TimeSlot2 = dr.GetString(3);
-                fac.TimeSlot3 = dr.GetString(4);
-                fac.TimeSlot4 = dr.GetString(5);
-                fac.TimeSlot5 = dr.GetString(6);
-                fac.TimeSlot6 = dr.GetString(7);
-                fac.TimeSlot7 = dr.GetString(8);
-                fac.TimeSlot8 = dr.GetString(9);
+                if (dr.Read())
+                {
+                    // GetString throws on a NULL column, so every name and time slot column must hold
+                    // a value for the read to succeed.
+                    fac.Code = dr.GetString(0);
+                    fac.Name = dr.GetString(1);
+                    fac.TimeSlot1 = dr.GetString(2);
+                    fac.TimeSlot2 = dr.GetString(3);
+                    fac.TimeSlot3 = dr.GetString(4);
+                    fac.TimeSlot4 = dr.GetString(5);
+                    fac.TimeSlot5 = dr.GetString(6);
+                    fac.TimeSlot6 = dr.GetString(7);
+                    fac.TimeSlot7 = dr.GetString(8);
+                    fac.TimeSlot8 = dr.GetString(9);
+                }
             }
-            dr.Close();
-            dr.Dispose();
-            cmd.Dispose();
+            finally
+            {
+                dr.Close();
+                dr.Dispose();
+                cmd.Dispose();
+            }
             return fac;
         }
 
