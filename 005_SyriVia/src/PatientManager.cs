@@ -303,9 +303,8 @@ namespace SyriVia
                 cmd.Parameters.Add("pstatus", OleDbType.VarChar).Value = patient.Status;
                 cmd.Parameters.Add("pbirthdate", OleDbType.Date).Value = patient.Dob;
                 cmd.Parameters.Add("pnursecode", OleDbType.VarChar).Value = patient.FacilityCode;
-                // paddress is written as empty here. Since paddress holds the photo file name,
-                // this update clears it.
-                cmd.Parameters.Add("paddress", OleDbType.VarChar).Value = "";
+                // paddress holds the photo file name, so the header's photo file name is written back.
+                cmd.Parameters.Add("paddress", OleDbType.VarChar).Value = patient.PhotoFileName ?? "";
                 cmd.Parameters.Add("proomno", OleDbType.VarChar).Value = patient.Room;
                 cmd.ExecuteNonQuery();
                 // "OK" is set only on success. On failure the exception is recorded in the
