@@ -42,10 +42,9 @@ namespace dispenseSolreniaNXTService
                         if (!String.IsNullOrEmpty(patname))
                         {
                             // Case-insensitive substring match on first or last name, e.g. "smi"
-                            // matches "Smith". A null FirstName or LastName on any patient throws,
-                            // and the error returns an empty table.
+                            // matches "Smith". A null FirstName or LastName is treated as empty.
                             patname = patname.ToUpper();
-                            plist = plist.Where(x => x.FirstName.ToUpper().Contains(patname) || x.LastName.ToUpper().Contains(patname)).ToList();
+                            plist = plist.Where(x => (x.FirstName ?? "").ToUpper().Contains(patname) || (x.LastName ?? "").ToUpper().Contains(patname)).ToList();
                         }
                         if(plist!=null && plist.Count>0)
                         {
