@@ -191,18 +191,17 @@ left join {0}DrugStrength on {0}Drug.MasterDrugID = {0}DrugStrength.MasterDrugID
             {
                 string query = "";
                 OleDbCommand sqlcom = lotsconn.CreateCommand();
-                // The patient filter is applied only on SQL Server; the other branch returns every
-                // patient in the date range. An empty patIds list would give "in ()", which is not
-                // valid SQL.
+                // The patient filter is applied in both branches. An empty patIds list would give
+                // "in ()", which is not valid SQL.
+                string patIdStr = string.Join(",", patIds);
                 if (isSQLServer)
                 {
-                    string patIdStr = string.Join(",", patIds);
                     query = string.Format("{0} where DateDispensed >= '{1}' and DateDispensed < '{2}' and Script.PersonID in ({3}) order by ScriptID", stmt, fromDate.ToString("yyyy-MM-dd"), toDate.ToString("yyyy-MM-dd"), patIdStr);
                     sqlcom.CommandText = query;
                 }
                 else
                 {
-                    query = string.Format("{0} where DateDispensed >= ? and DateDispensed < ? order by ScriptID", stmt);
+                    query = string.Format("{0} where DateDispensed >= ? and DateDispensed < ? and Script.PersonID in ({1}) order by ScriptID", stmt, patIdStr);
                     sqlcom.CommandText = query;
 
                     sqlcom.Parameters.Add("fromDate", OleDbType.Date).Value = fromDate;
