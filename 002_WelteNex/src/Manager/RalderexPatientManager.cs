@@ -83,7 +83,7 @@ namespace WelteNex.Manager
 
                 var resp = ralderexConn.LegacyFindRecords(req);
 
-                if (resp.Records.Any())
+                if (resp.Records != null && resp.Records.Any())
                 {
                     // Takes the highest Fields[1] value in the page plus one as the next start.
                     // This expects Fields[1] to be a numeric cust_code; int.Parse throws
@@ -180,7 +180,7 @@ namespace WelteNex.Manager
 
                 var resp = ralderexConn.LegacyFindRecords(req);
 
-                if (resp.Records.Any())
+                if (resp.Records != null && resp.Records.Any())
                 {
                     starIndex = resp.Records.Max(x => int.Parse(x.Fields[1].Value)) + 1;
                 }
@@ -252,7 +252,7 @@ namespace WelteNex.Manager
 
                 var resp = ralderexConn.LegacyFindRecords(req);
 
-                if (resp.Records.Any())
+                if (resp.Records != null && resp.Records.Any())
                 {
                     starIndex = resp.Records.Max(x => int.Parse(x.Fields[1].Value)) + 1;
                 }
@@ -513,10 +513,11 @@ namespace WelteNex.Manager
             // Writes the whole response into the debug log, which includes the identifier.
             var json = JsonConvert.SerializeObject(resp.Records);
             logger.Debug("IHI {0}", json);
-            foreach (var record in resp.Records)
-            {
-                ihiNumber = mUtils.ToZ(record, "healthcare_identifier");
-            }
+            if (resp.Records != null)
+                foreach (var record in resp.Records)
+                {
+                    ihiNumber = mUtils.ToZ(record, "healthcare_identifier");
+                }
 
             return ihiNumber;
         }
