@@ -41,7 +41,7 @@ namespace Backend.Tests.Aquarius
             return tb.Rows.Cast<DataRow>().Select(r => CommUtils.ToZ(r, "SRXNO")).ToArray();
         }
 
-        // A1: scripts of one patient in a date range, scripts after a number, one script, repeats left.
+        // Scripts of one patient in a date range, scripts after a number, one script, repeats left.
         [Fact]
         public void LoadsScriptsOfPatientAfterNumberOneScriptAndRepeatsLeft()
         {

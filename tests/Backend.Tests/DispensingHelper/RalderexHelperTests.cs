@@ -17,7 +17,7 @@ namespace Backend.Tests.DispensingHelper
         }
 
         [Fact]
-        public void H1_PopulateDrugFillsScriptRowsWithoutTheSqlCache()
+        public void PopulateDrugFillsScriptRowsWithoutTheSqlCache()
         {
             var tb = new DataTable();
             foreach (var c in new[] { "SDRUGCODE", "SDRUGDESC", "SALTDESC", "PACKSIZE", "FORM", "SCHEDULE", "AUSTR", "BARCODE", "STRENGTH" })

@@ -6,7 +6,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M30 subscription, M31 workstation version registry, M32 tracker log.
+    /// Subscription, workstation version registry, tracker log.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class AdminRecordTests

@@ -6,7 +6,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M9: the delivery and pickup manifests of patients' packs.
+    /// The delivery and pickup manifests of patients' packs.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class DeliveryRecordTests : IDisposable

@@ -6,7 +6,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M10: dosing direction codes.
+    /// Dosing direction codes.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class DirectionTests

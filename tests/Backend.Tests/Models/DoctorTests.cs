@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M5: doctors found, saved and imported from a dispensing system's DR* row; the old-id map.
+    /// Doctors found, saved and imported from a dispensing system's DR* row; the old-id map.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class DoctorTests

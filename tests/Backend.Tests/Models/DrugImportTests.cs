@@ -7,7 +7,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M3: matching a dispensing system's import row to a drug, or adding it.
+    /// Matching a dispensing system's import row to a drug, or adding it.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class DrugImportTests

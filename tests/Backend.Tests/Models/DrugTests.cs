@@ -7,7 +7,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M1 finding drugs in the catalogue, M2 authorising medicines.
+    /// Finding drugs in the catalogue, authorising medicines.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class DrugTests

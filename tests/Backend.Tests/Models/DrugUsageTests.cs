@@ -9,7 +9,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M4: the drug usage report over patients' prescriptions and the description update.
+    /// The drug usage report over patients' prescriptions and the description update.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class DrugUsageTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M6: facilities found and saved, their pack format and their packing schedule.
+    /// Facilities found and saved, their pack format and their packing schedule.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class FacilityTests

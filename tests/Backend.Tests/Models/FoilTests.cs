@@ -10,7 +10,7 @@ using static Backend.Tests.Models.PatientTests;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M17-M19: foils, their packs and labels, and whether they were packed.
+    /// Foils, their packs and labels, and whether they were packed.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class FoilTests

@@ -5,7 +5,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M12: the licence row and the small lookup tables.
+    /// The licence row and the small lookup tables.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class LicenseAndLookupTests

@@ -5,7 +5,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M11: the MIMS reference catalogue.
+    /// The MIMS reference catalogue.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class MIMSDrugTests

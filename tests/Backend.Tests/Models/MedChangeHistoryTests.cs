@@ -6,7 +6,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M8: the history of a patient's medication changes and the profile comments.
+    /// The history of a patient's medication changes and the profile comments.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class MedChangeHistoryTests

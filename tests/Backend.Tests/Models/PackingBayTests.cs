@@ -6,7 +6,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M7: packing bays with their facilities and users, and the stock kept at a bay's drug locations.
+    /// Packing bays with their facilities and users, and the stock kept at a bay's drug locations.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class PackingBayTests : IDisposable

@@ -9,7 +9,7 @@ using static Backend.Tests.Models.PatientTests;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M20: a patient's allergies, change, check and order logs, documents and the import id map.
+    /// A patient's allergies, change, check and order logs, documents and the import id map.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class PatientRecordTests

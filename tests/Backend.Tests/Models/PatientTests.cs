@@ -9,7 +9,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M13-M16: finding patients, patient lists, saving a patient and questions on its profile.
+    /// Finding patients, patient lists, saving a patient and questions on its profile.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class PatientTests

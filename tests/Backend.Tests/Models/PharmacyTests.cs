@@ -7,7 +7,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M21: the pharmacy record and its PPP/DoseAid settings.
+    /// The pharmacy record and its PPP/DoseAid settings.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class PharmacyTests

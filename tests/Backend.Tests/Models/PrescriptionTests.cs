@@ -7,7 +7,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M22 prescriptions stored and found, M23 schedule and frequency rules, M24 dose and label text.
+    /// Prescriptions stored and found, schedule and frequency rules, dose and label text.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class PrescriptionTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M25: the sachet order queue.
+    /// The sachet order queue.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class SachetOrderTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M26 script tracking, M34 script drug-code mapping log.
+    /// Script tracking, script drug-code mapping log.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class ScriptTrackingTests

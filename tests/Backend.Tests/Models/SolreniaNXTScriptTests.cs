@@ -6,7 +6,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M33: the cached dispensing-system scripts and the repeats left per patient and drug.
+    /// The cached dispensing-system scripts and the repeats left per patient and drug.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class SolreniaNXTScriptTests

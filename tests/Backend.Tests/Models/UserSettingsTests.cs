@@ -8,7 +8,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M35: a pharmacy's settings loaded, changed by key and saved.
+    /// A pharmacy's settings loaded, changed by key and saved.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class UserSettingsTests

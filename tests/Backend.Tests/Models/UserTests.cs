@@ -6,7 +6,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M29: users and roles.
+    /// Users and roles.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class UserTests

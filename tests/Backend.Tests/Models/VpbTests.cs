@@ -9,7 +9,7 @@ using Xunit;
 namespace Backend.Tests.Models
 {
     /// <summary>
-    /// M27 VPB balances, M28 VPB history and the packing history.
+    /// VPB balances, VPB history and the packing history.
     /// </summary>
     [Collection(ModelsCollection.Name)]
     public class VpbTests

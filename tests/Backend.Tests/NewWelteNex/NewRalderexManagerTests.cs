@@ -23,9 +23,9 @@ namespace Backend.Tests.NewWelteNex
             return tb.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[name])).OrderBy(x => x).ToArray();
         }
 
-        // N1: a facility's living patients of every facility type; a name search kept to the facility; one patient.
+        // A facility's living patients of every facility type; a name search kept to the facility; one patient.
         [Fact]
-        public void N1_Patients_ByFacility_ByName_AndOne()
+        public void Patients_ByFacility_ByName_AndOne()
         {
             var all = NewRalderexPatientManager.LoadAllPatients(fx.Url, User, Password, "10", "");
             Assert.Equal(new[] { "1001", "1002", "1003" }, Column(all, "PNUMBER"));
@@ -44,16 +44,16 @@ namespace Backend.Tests.NewWelteNex
         }
 
         [Fact]
-        public void N1_NonNumericFacilityCode_GivesNoRows()
+        public void NonNumericFacilityCode_GivesNoRows()
         {
             var tb = NewRalderexPatientManager.LoadAllPatients(fx.Url, User, Password, "ten", "");
             Assert.Equal(0, tb.Rows.Count);
             Assert.True(tb.Columns.Contains("PNUMBER"));
         }
 
-        // N2: the prescriber's full name split into surname and first name; an unknown code gives null.
+        // The prescriber's full name split into surname and first name; an unknown code gives null.
         [Fact]
-        public void N2_Doctor()
+        public void DoctorByCode()
         {
             DataRow dr = NewRalderexDoctorManager.GetDoctor(fx.Url, User, Password, "501");
             Assert.Equal("WATSON", dr["DRSNAME"]);
@@ -64,9 +64,9 @@ namespace Backend.Tests.NewWelteNex
             Assert.Null(NewRalderexDoctorManager.GetDoctor(fx.Url, User, Password, "999"));
         }
 
-        // N3: the drug code is the Mnpn, or Z + product code without one; the form comes from the form attributes.
+        // The drug code is the Mnpn, or Z + product code without one; the form comes from the form attributes.
         [Fact]
-        public void N3_Drug()
+        public void DrugByCode()
         {
             var drug = NewRalderexDrugManager.GetDrug(fx.Url, User, Password, "7001");
             Assert.Equal("11111", drug.Code);
@@ -81,18 +81,18 @@ namespace Backend.Tests.NewWelteNex
             Assert.Null(NewRalderexDrugManager.GetDrug(fx.Url, User, Password, "7999"));
         }
 
-        // N4: only a nursing home with that code counts.
+        // Only a nursing home with that code counts.
         [Fact]
-        public void N4_FacilityCheck()
+        public void FacilityCheck()
         {
             Assert.True(NewRalderexFacilityManager.IsExistingNursingCode(fx.Url, User, Password, "10"));
             Assert.False(NewRalderexFacilityManager.IsExistingNursingCode(fx.Url, User, Password, "20"));
             Assert.False(NewRalderexFacilityManager.IsExistingNursingCode(fx.Url, User, Password, "x10"));
         }
 
-        // N5: scripts by patient, by patients and dates, by dates, one script by its code.
+        // Scripts by patient, by patients and dates, by dates, one script by its code.
         [Fact]
-        public void N5_Scripts()
+        public void Scripts()
         {
             var byPatient = NewRalderexScriptManager.LoadScripts(fx.Url, User, Password, 1001L, DaysSince(2024, 3, 1));
             Assert.Equal(new[] { "9001", "9002", "9005" }, Column(byPatient, "SCRIPTCODE"));
@@ -112,9 +112,9 @@ namespace Backend.Tests.NewWelteNex
             Assert.Null(NewRalderexScriptManager.GetScript(fx.Url, User, Password, 300002));
         }
 
-        // N5: one repeat per original script, from its latest dispense that is not cancelled; then queue it.
+        // One repeat per original script, from its latest dispense that is not cancelled; then queue it.
         [Fact]
-        public void N5_RepeatsLeft_AndQueueRepeat()
+        public void RepeatsLeft_AndQueueRepeat()
         {
             var repeats = NewRalderexScriptManager.GetRepeatsLeft(fx.Url, User, Password, 1001).Repeats;
             var repeat = Assert.Single(repeats);
@@ -130,9 +130,9 @@ namespace Backend.Tests.NewWelteNex
             Assert.DoesNotContain(fx.Host.QueuedRepeats, q => q.ScriptCode == 9003);
         }
 
-        // N6: on-demand by facility (today only) and by script number.
+        // On-demand by facility (today only) and by script number.
         [Fact]
-        public void N6_OnDemand()
+        public void OnDemand()
         {
             var byFacility = NewRalderexOnDemandScriptService.QueryScriptsOnDemand(fx.Url + "/", User, Password,
                 new Dictionary<string, string> { { "facilityCode", "10" }, { "lastMaxDays", "0" } });

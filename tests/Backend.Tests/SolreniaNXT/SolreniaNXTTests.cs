@@ -22,7 +22,7 @@ namespace Backend.Tests.SolreniaNXT
         }
 
         [Fact]
-        public async Task S1_Facilities_AllOrModifiedSince_AndWrongSubscriptionKeyGivesNone()
+        public async Task Facilities_AllOrModifiedSince_AndWrongSubscriptionKeyGivesNone()
         {
             var all = await SolreniaNXTFacilityManager.GetAllFacilities(api.Url, Key, Sub, null, false);
             Assert.Equal(new[] { "ROSE", "OAKS" }, all.Select(f => f.FastCode));
@@ -34,7 +34,7 @@ namespace Backend.Tests.SolreniaNXT
         }
 
         [Fact]
-        public async Task S2_Doctors_ListOneAndRow_AndNonNumericCodeGivesNull()
+        public async Task Doctors_ListOneAndRow_AndNonNumericCodeGivesNull()
         {
             var changed = await SolreniaNXTDoctorManager.GetAllDoctors(api.Url, Key, Sub, new DateTime(2024, 6, 1), false);
             Assert.Equal("Patel", Assert.Single(changed).LastName);
@@ -50,7 +50,7 @@ namespace Backend.Tests.SolreniaNXT
         }
 
         [Fact]
-        public async Task S3_Patients_ByFacilityCodeAndNumber_AndUnknownCodeGivesEmptyTable()
+        public async Task Patients_ByFacilityCodeAndNumber_AndUnknownCodeGivesEmptyTable()
         {
             DataTable tb = SolreniaNXTPatientManager.GetAllPatientsBynhCode(api.Url, Key, Sub, "ROSE", false);
             Assert.Equal(new[] { "Smith|Mrs|501|Y", "Brown|Mr||N" },
@@ -66,7 +66,7 @@ namespace Backend.Tests.SolreniaNXT
         }
 
         [Fact]
-        public async Task S4_Scripts_ByPatientAndByDateWindow_AndPiiWithoutApiKeyGivesNone()
+        public async Task Scripts_ByPatientAndByDateWindow_AndPiiWithoutApiKeyGivesNone()
         {
             var june = await SolreniaNXTScriptManager.GetScriptsByPatient(api.Url, Key, Sub, 9001, new DateTime(2024, 6, 1), new DateTime(2024, 6, 30), false);
             Assert.Equal(new[] { 1001, 1002, 1003, 1004 }, june.Select(s => s.ScriptNumber));
@@ -81,7 +81,7 @@ namespace Backend.Tests.SolreniaNXT
         }
 
         [Fact]
-        public void S5_RepeatsLeft_StatusLettersAndDispenseCounts()
+        public void RepeatsLeft_StatusLettersAndDispenseCounts()
         {
             DataTable tb = SolreniaNXTScriptManager.GetScriptsBypatNum(api.Url, Key, Sub, 9001, new DateTime(2024, 6, 1), new DateTime(2024, 6, 30), false);
             Assert.Equal(new[] { "1001|A|5|2", "1002|X|2|0", "1003|O|3|1", "1004|D|5|5" },
@@ -89,7 +89,7 @@ namespace Backend.Tests.SolreniaNXT
         }
 
         [Fact]
-        public void S6_QueueDispense_PostsEachScript_AndBlankTokenIsRefused()
+        public void QueueDispense_PostsEachScript_AndBlankTokenIsRefused()
         {
             DataTable tb = SolreniaNXTScriptManager.GetScriptsBypatNum(api.Url, Key, Sub, 9001, new DateTime(2024, 6, 1), new DateTime(2024, 6, 2), false);
             DataRow r = Assert.Single(tb.Rows.Cast<DataRow>());

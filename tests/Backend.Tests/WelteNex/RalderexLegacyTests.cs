@@ -23,7 +23,7 @@ namespace Backend.Tests.WelteNex
         }
 
         [Fact]
-        public void W1_NursingHomesAreFoundByPaddedUpperCaseCode()
+        public void NursingHomesAreFoundByPaddedUpperCaseCode()
         {
             Assert.True(RalderexFacilityManager.IsExistingNursingCode(fx.Client, "oaks"));
             Assert.False(RalderexFacilityManager.IsExistingNursingCode(fx.Client, "ELMS"));
@@ -32,7 +32,7 @@ namespace Backend.Tests.WelteNex
         }
 
         [Fact]
-        public void W2_ResidentsOfHomesLoadOnceAcrossPages()
+        public void ResidentsOfHomesLoadOnceAcrossPages()
         {
             // Customers 12 (not a resident), 15 (status 05) and PH2's customer are left out.
             var all = RalderexPatientManager.LoadAllNhPatients(fx.Client, Pharmacy);
@@ -51,7 +51,7 @@ namespace Backend.Tests.WelteNex
         }
 
         [Fact]
-        public void W2_OnePatientWithIhiAndPackedFields()
+        public void OnePatientWithIhiAndPackedFields()
         {
             var smith = RalderexPatientManager.GetPatient(fx.Client, Pharmacy, 7, true);
             Assert.Equal("8003608166690503", smith["PIHI"]);
@@ -67,7 +67,7 @@ namespace Backend.Tests.WelteNex
         }
 
         [Fact]
-        public void W3_DoctorsFromNewAndOldTables()
+        public void DoctorsFromNewAndOldTables()
         {
             var nguyen = RalderexDoctorManager.GetDoctorNew(fx.Client, "301");
             Assert.Equal(new[] { "NGUYEN", "LINH" }, new[] { nguyen["DRSNAME"], nguyen["DRFNAME"] });
@@ -80,7 +80,7 @@ namespace Backend.Tests.WelteNex
         }
 
         [Fact]
-        public void W4_DrugsWithFormAndGeneric()
+        public void DrugsWithFormAndGeneric()
         {
             var paramol = RalderexDrugManager.GetDrug(fx.Client, Pharmacy, "100");
             Assert.Equal(new[] { "8254", "PARACETAMOL 500MG", "TABLET", "4", "AUST R 12345" },
@@ -97,7 +97,7 @@ namespace Backend.Tests.WelteNex
         }
 
         [Fact]
-        public void W5_ScriptsByPatientAfterNumberAndByDate()
+        public void ScriptsByPatientAfterNumberAndByDate()
         {
             // Only the patient's 2024 scripts fall inside the window; 990 is from 2023.
             int days = (DateTime.Today - new DateTime(2024, 1, 1)).Days;
@@ -114,7 +114,7 @@ namespace Backend.Tests.WelteNex
         }
 
         [Fact]
-        public void W5_OneScriptByNumber()
+        public void OneScriptByNumber()
         {
             var script = RalderexScriptManager.GetScript(fx.Client, Pharmacy, 1002);
             Assert.Equal(new[] { "300", "O", "1002", "30", "5", "2", "7" },
@@ -123,7 +123,7 @@ namespace Backend.Tests.WelteNex
         }
 
         [Fact]
-        public void W6_RepeatsLeftOfAScript()
+        public void RepeatsLeftOfAScript()
         {
             var repeat = RalderexScriptManager.GetRepeatsLeft(fx.Client, Pharmacy, 7, 1002).Repeats.Single();
             Assert.Equal(1002, repeat.ScriptNumber);

@@ -21,7 +21,6 @@ namespace Backend.Tests.Z
             this.z = z;
         }
 
-        // Z1
         [Fact]
         public void GetToken_GivesATokenOnlyForTheStoreKeyOfTheDay()
         {
@@ -29,7 +28,6 @@ namespace Backend.Tests.Z
             Assert.Null(ZAPIManager.GetToken(z.Url, ZApiFixture.UserName, ZApiFixture.VendorKey, "WRONG-KEY"));
         }
 
-        // Z2
         [Fact]
         public void BatchDispensing_SendsEveryScriptIdAsOneBatch()
         {
@@ -43,7 +41,6 @@ namespace Backend.Tests.Z
             Assert.All(batch["scripts"], s => Assert.True((bool)s["isCombination"]));
         }
 
-        // Z3
         [Fact]
         public void LoadPatients_FindsResidentsOfTheHomeByNamePrefix_AndGetPatientByNumber()
         {
@@ -58,7 +55,6 @@ namespace Backend.Tests.Z
             Assert.Null(ZPatientManager.GetPatient(z.Url, z.Token, 9999));
         }
 
-        // Z4
         [Fact]
         public void GetDoctor_OfThePatientsDefaultOrLastDoctor()
         {
@@ -74,7 +70,6 @@ namespace Backend.Tests.Z
             Assert.Null(ZDoctorManager.GetDoctor(z.Url, z.Token, "d0c70000-0000-4000-8000-000000000009"));
         }
 
-        // Z5
         [Fact]
         public void LoadScripts_OfAPatientWithinTheWindow_WithBarcodesFromStock()
         {
@@ -100,7 +95,6 @@ namespace Backend.Tests.Z
             Assert.Null(ZScriptManager.GetScriptByDrugCode(z.Url, z.Token, 9999, Amlodipine));
         }
 
-        // Z6
         [Fact]
         public void GetRepeatsLeft_CountsTheLiveLinkOfEachChainOfTheDrug()
         {

@@ -27,7 +27,6 @@ namespace Backend.Tests.Z
             return ((IEnumerable)result[key]).Cast<T>().ToList();
         }
 
-        // Z7
         [Fact]
         public void ByFacility_GivesTheResidentsAndTheirScriptsInTheWindow()
         {
