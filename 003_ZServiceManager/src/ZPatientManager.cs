@@ -218,7 +218,7 @@ where no = {0} ", patNum);
                     // With no patients, FirstOrDefault gives null, the row fill is logged and
                     // skipped, and Rows[0] then throws. That exception is caught below and null is
                     // returned.
-                    AddDoctorToDataTable(tb, patients.FirstOrDefault());
+                    AddPatientToDataTable(tb, patients.FirstOrDefault());
                     return tb.Rows[0];
 
 
@@ -318,7 +318,7 @@ where no = {0} ", patNum);
 
                         foreach (var pat in patients)
                         {
-                            AddDoctorToDataTable(tb, pat);
+                            AddPatientToDataTable(tb, pat);
                         }
                     }
                 }
@@ -335,10 +335,10 @@ where no = {0} ", patNum);
         }
 
         /// <summary>
-        /// Despite its name, this fills one patient row. A null patient or a missing column throws;
+        /// Fills one patient row. A null patient or a missing column throws;
         /// the error is logged and no row is added.
         /// </summary>
-        private static void AddDoctorToDataTable(DataTable tb, ZPatient patient)
+        private static void AddPatientToDataTable(DataTable tb, ZPatient patient)
         {
             try
             {

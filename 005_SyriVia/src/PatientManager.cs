@@ -514,15 +514,15 @@ namespace SyriVia
 
             if (Linqlist == null) return dt;
 
-            foreach (T Record in Linqlist)
+            foreach (T record in Linqlist)
             {
 
                 if (columns == null)
                 {
-                    columns = ((Type)Record.GetType()).GetProperties();
-                    foreach (System.Reflection.PropertyInfo GetProperty in columns)
+                    columns = ((Type)record.GetType()).GetProperties();
+                    foreach (System.Reflection.PropertyInfo property in columns)
                     {
-                        Type colType = GetProperty.PropertyType;
+                        Type colType = property.PropertyType;
 
                         // DataColumn does not accept Nullable<T>, so the underlying type is used.
                         if ((colType.IsGenericType) && (colType.GetGenericTypeDefinition()
@@ -531,7 +531,7 @@ namespace SyriVia
                             colType = colType.GetGenericArguments()[0];
                         }
 
-                        dt.Columns.Add(new DataColumn(GetProperty.Name, colType));
+                        dt.Columns.Add(new DataColumn(property.Name, colType));
                     }
                 }
 
@@ -542,8 +542,8 @@ namespace SyriVia
                 {
                     // A null property is stored as DBNull, which is what DataRow expects for a
                     // missing value.
-                    dr[pinfo.Name] = pinfo.GetValue(Record, null) == null ? DBNull.Value : pinfo.GetValue
-                    (Record, null);
+                    dr[pinfo.Name] = pinfo.GetValue(record, null) == null ? DBNull.Value : pinfo.GetValue
+                    (record, null);
                 }
 
                 dt.Rows.Add(dr);

@@ -48,7 +48,7 @@ p.birthdate as pbirthdate
                 bool facExists = LotsFacilityManager.IsExistingNursingCode(lotsconn, nhcode, newLots);
                 // Default query used when the facility code is not found; it still filters on
                 // LookupCode, so an unknown code yields no rows.
-                string usingfac = String.Format(@"select top {0} {1}
+                string sql = String.Format(@"select top {0} {1}
                     from ({2}person p inner join {2}InstitutionNew b on p.InstitutionID = b.InstitutionID ) 
                     left join {2}doctor d on p.DefaultDoctor = d.DoctorID
                     where b.LookupCode = ? 
@@ -59,7 +59,7 @@ p.birthdate as pbirthdate
                     // starting with it.
                     if (name.Length > 0)
                     {
-                        usingfac = String.Format(@"select top {0} {1}
+                        sql = String.Format(@"select top {0} {1}
                     from ({2}person p inner join {2}InstitutionNew b on p.InstitutionID = b.InstitutionID) 
                     left join {2}doctor d on p.DefaultDoctor = d.DoctorID  where  (p.firstname like ? or p.lastname like ?) 
                     and b.LookupCode = ? 
@@ -67,7 +67,7 @@ p.birthdate as pbirthdate
                     }
                     else
                     {
-                        usingfac = String.Format(@"select top {0} {1}
+                        sql = String.Format(@"select top {0} {1}
                     from ({2}person p inner join {2}InstitutionNew b on p.InstitutionID = b.InstitutionID) 
                     left join {2}doctor d on p.DefaultDoctor = d.DoctorID  where  b.LookupCode = ? 
                     order by p.firstname, p.lastname", max, selectStmt, pre);
@@ -75,7 +75,7 @@ p.birthdate as pbirthdate
                 }
 
                 OleDbCommand sqlcom1 = lotsconn.CreateCommand();
-                sqlcom1.CommandText = usingfac;
+                sqlcom1.CommandText = sql;
                 // OLE DB parameters bind by position, not name, so they are added in the order the
                 // ? markers appear: the two name patterns, then LookupCode last.
                 if (facExists && name.Length > 0)

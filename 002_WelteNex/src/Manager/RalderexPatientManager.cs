@@ -65,7 +65,7 @@ namespace WelteNex.Manager
                 {
                     // Pads the prefix out to 10 characters with 'Z' so the end key covers every
                     // name starting with it. For example, "SMI" becomes "SMIZZZZZZZ".
-                    var stopStar = patnameToUpper.PadRight(10, 'Z');
+                    var nameKeyEnd = patnameToUpper.PadRight(10, 'Z');
                     req.KeyNumber = 2;
                     req.BeginKeyFields = new Field[]
                                   {
@@ -76,7 +76,7 @@ namespace WelteNex.Manager
                     req.EndKeyFields = new Field[]
                                   {
                                       new Field(){Name = "phcode", Value = ralderexBusinessCode},
-                                      new Field(){Name = "namekey", Value = stopStar},
+                                      new Field(){Name = "namekey", Value = nameKeyEnd},
                                       new Field(){Name = "namekey2", Value = "ZZZZZZZZZZ"},
                                   };
                 }
