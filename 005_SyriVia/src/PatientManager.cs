@@ -104,31 +104,31 @@ namespace SyriVia
                                     // Field<T> for decimal and DateTime throws on DBNull. Every
                                     // row must therefore have PNUMBER, PPOSTCODE, PBIRTHDATE,
                                     // alreadyImported and PURNUMBER set, or the projection fails.
-                                    PNUMBER = (decimal)p.Field<decimal>("PNUMBER"),
-                                    PSURNAME = (string)p.Field<string>("PSURNAME"),
-                                    PFIRSTNAME = (string)p.Field<string>("PFIRSTNAME"),
-                                    PADDRESS = (string)p.Field<string>("PADDRESS"),
-                                    PSUBURB = (string)p.Field<string>("PSUBURB"),
-                                    PSEX = (string)p.Field<string>("PSEX"),
-                                    PNURSECODE = (string)p.Field<string>("PNURSECODE"),
-                                    PALLERGY = (string)p.Field<string>("PALLERGY"),
-                                    PTITLE = (string)p.Field<string>("PTITLE"),
-                                    PPOSTCODE = (decimal)p.Field<decimal>("PPOSTCODE"),
-                                    PBIRTHDATE = (DateTime)p.Field<DateTime>("PBIRTHDATE"),
-                                    PROOMNO = (string)p.Field<string>("PROOMNO"),
-                                    PMEDICARE = (string)p.Field<string>("PMEDICARE"),
-                                    alreadyImported = (decimal)p.Field<decimal>("alreadyImported"),
-                                    PCONCTYPE = (string)p.Field<string>("PCONCTYPE"),
-                                    PCONCNO = (string)p.Field<string>("PCONCNO"),
-                                    PSAFENTNO = (string)p.Field<string>("PSAFENTNO"),
-                                    PWARDNO = (string)p.Field<string>("PWARDNO"),
-                                    PTYPE = (string)p.Field<string>("PTYPE"),
-                                    PREPATNO = (string)p.Field<string>("PREPATNO"),
-                                    PNOTES = (string)p.Field<string>("PNOTES"),
-                                    PURNUMBER = (decimal)p.Field<decimal>("PURNUMBER"),
-                                    email = (string)p.Field<string>("email"),
-                                    pstate = (string)p.Field<string>("pstate"),
-                                    ctgpat = t != null ? (bool)t.Field<bool>("ctgpat") : false
+                                    PNUMBER = p.Field<decimal>("PNUMBER"),
+                                    PSURNAME = p.Field<string>("PSURNAME"),
+                                    PFIRSTNAME = p.Field<string>("PFIRSTNAME"),
+                                    PADDRESS = p.Field<string>("PADDRESS"),
+                                    PSUBURB = p.Field<string>("PSUBURB"),
+                                    PSEX = p.Field<string>("PSEX"),
+                                    PNURSECODE = p.Field<string>("PNURSECODE"),
+                                    PALLERGY = p.Field<string>("PALLERGY"),
+                                    PTITLE = p.Field<string>("PTITLE"),
+                                    PPOSTCODE = p.Field<decimal>("PPOSTCODE"),
+                                    PBIRTHDATE = p.Field<DateTime>("PBIRTHDATE"),
+                                    PROOMNO = p.Field<string>("PROOMNO"),
+                                    PMEDICARE = p.Field<string>("PMEDICARE"),
+                                    alreadyImported = p.Field<decimal>("alreadyImported"),
+                                    PCONCTYPE = p.Field<string>("PCONCTYPE"),
+                                    PCONCNO = p.Field<string>("PCONCNO"),
+                                    PSAFENTNO = p.Field<string>("PSAFENTNO"),
+                                    PWARDNO = p.Field<string>("PWARDNO"),
+                                    PTYPE = p.Field<string>("PTYPE"),
+                                    PREPATNO = p.Field<string>("PREPATNO"),
+                                    PNOTES = p.Field<string>("PNOTES"),
+                                    PURNUMBER = p.Field<decimal>("PURNUMBER"),
+                                    email = p.Field<string>("email"),
+                                    pstate = p.Field<string>("pstate"),
+                                    ctgpat = t != null ? t.Field<bool>("ctgpat") : false
                                 };
                 // The column names and types of the rebuilt table come from the anonymous type's
                 // property names and types, not from the original table.
@@ -519,7 +519,7 @@ namespace SyriVia
 
                 if (columns == null)
                 {
-                    columns = ((Type)record.GetType()).GetProperties();
+                    columns = record.GetType().GetProperties();
                     foreach (System.Reflection.PropertyInfo property in columns)
                     {
                         Type colType = property.PropertyType;

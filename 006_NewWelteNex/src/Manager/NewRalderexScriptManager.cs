@@ -294,7 +294,7 @@ namespace NewWelteNex.Manager
                 }
             }
 
-            ((Common.RepeatManager)mrm).Repeats.AddRange(rs);
+            mrm.Repeats.AddRange(rs);
             return mrm;
         }
 
