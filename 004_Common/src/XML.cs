@@ -12,8 +12,7 @@ namespace Common
             // With no resolver, external DTDs and entities are not fetched while the file loads.
             doc.XmlResolver = null;
             doc.Load(xmlFilePath);
-            XmlNodeList nodeList = doc.SelectNodes(xPath);
-            return nodeList;
+            return doc.SelectNodes(xPath);
         }
 
         /// <summary>

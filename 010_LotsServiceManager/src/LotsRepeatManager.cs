@@ -11,7 +11,7 @@ namespace LotsService.Manager
         /// </summary>
         internal Repeat PopRepeat(DataRow row)
         {
-            Repeat r = new Repeat
+            return new Repeat
             {
                 ScriptNumber = CommUtils.ToI(row, "SRXNO"),
                 DateDispensed = CommUtils.ToDT(row, "SDISPDATE"),
@@ -27,7 +27,6 @@ namespace LotsService.Manager
                 ScriptStatus = CommUtils.ToZ(row, "SSTATUS"),
                 DateScripted = CommUtils.ToDT(row, "SRXDATE"),
             };
-            return r;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace AquariusService.Manager
         /// </summary>
         internal Repeat PopRepeat(DataRow row)
         {
-            Repeat r = new Repeat
+            return new Repeat
             {
                 ScriptNumber = CommUtils.ToI(row, "SRXNO"),
                 DateDispensed = CommUtils.ToDT(row, "SDISPDATE"),
@@ -29,7 +29,6 @@ namespace AquariusService.Manager
                 // when expiry is measured.
                 DateScripted = CommUtils.ToDT(row, "SDISPDATE"),
             };
-            return r;
         }
     }
 }

@@ -363,7 +363,7 @@ namespace WelteNex.Manager
                 return null;
             }
 
-            var ralderexPatient = new RalderexPatient()
+            return new RalderexPatient()
             {
                 PatientId = mUtils.ToInt(record, "cust_code"),
                 Type = mUtils.ToZ(notesfield_07, 0, 1),
@@ -389,8 +389,6 @@ namespace WelteNex.Manager
                 Status = mUtils.ToZ(notesfield_07, 0, 1) == "05" ? "X" : "A",
                 MedicareExpiry = mUtils.ToZ(notesfield_07, 25, 34),
             };
-
-            return ralderexPatient;
         }
 
         /// <summary>
@@ -410,7 +408,7 @@ namespace WelteNex.Manager
                 return null;
             }
 
-            var ralderexPatient = new RalderexPatient()
+            return new RalderexPatient()
             {
                 PatientId = mUtils.ToInt(record, "cust_code"),
                 Type = mUtils.ToZ(notesfield_07, 0, 1),
@@ -436,8 +434,6 @@ namespace WelteNex.Manager
                 Status = mUtils.ToZ(notesfield_07, 0, 1) == "05" ? "X" : "A",
                 MedicareExpiry = mUtils.ToZ(notesfield_07, 25, 34),
             };
-
-            return ralderexPatient;
         }
 
         /// <summary>

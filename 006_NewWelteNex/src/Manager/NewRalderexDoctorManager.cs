@@ -73,8 +73,7 @@ namespace NewWelteNex.Manager
                     {
                         // The row stays attached to dtDoctor, so callers read it through that
                         // table's columns; adding it to another table throws.
-                        var row = dtDoctor.Rows[0];
-                        return row;
+                        return dtDoctor.Rows[0];
                     }
                     else
                     {
@@ -96,7 +95,7 @@ namespace NewWelteNex.Manager
         /// </summary>
         private static RalderexDoctorOld populateDoctor(Prescriber prescriber)
         {
-            RalderexDoctorOld doctor = new RalderexDoctorOld
+            return new RalderexDoctorOld
             {
                 Id = prescriber.Code,
                 Code = string.Empty,
@@ -112,8 +111,6 @@ namespace NewWelteNex.Manager
                 PrescriberNumber = prescriber.PrescriberNumber,
                 Email = prescriber.Email
             };
-
-            return doctor;
         }
 
         /// <summary>

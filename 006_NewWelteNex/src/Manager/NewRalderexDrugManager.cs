@@ -39,8 +39,7 @@ namespace NewWelteNex.Manager
                     if (result != null && result.Length > 0)
                     {
                         logger.Info("Drug Response: {0}", JsonConvert.SerializeObject(result));
-                        RalderexDrug drug = popDrug(result[0]);
-                        return drug;
+                        return popDrug(result[0]);
                     }
                 }
             }
