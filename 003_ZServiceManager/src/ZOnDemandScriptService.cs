@@ -61,8 +61,8 @@ namespace ZService.Manager
                 }
 
                 // Passed through to Ok as the flag 1 or 0 whenever a facility code is given.
-                var includePatientsWithoutScripts = ScriptOnDemandHelper.HasFilter(filters, "facilityCode");
-                var hasScriptNumberFilter = ScriptOnDemandHelper.HasFilter(filters, "scriptNumber");
+                var includePatientsWithoutScripts = ScriptOnDemandHelper.HasFilter(filters, ScriptOnDemandHelper.KeyFacilityCode);
+                var hasScriptNumberFilter = ScriptOnDemandHelper.HasFilter(filters, ScriptOnDemandHelper.KeyScriptNumber);
 
                 // A script-number filter takes precedence. Any patient or facility filters are
                 // then ignored except for the include flag.
@@ -154,7 +154,7 @@ namespace ZService.Manager
             Dictionary<string, string> filters)
         {
             var patients = new List<ZPatient>();
-            var isNursingHomeFilter = ScriptOnDemandHelper.HasFilter(filters, "facilityCode");
+            var isNursingHomeFilter = ScriptOnDemandHelper.HasFilter(filters, ScriptOnDemandHelper.KeyFacilityCode);
 
             foreach (var batch in Batch(clientIds, ClientBatchSize))
             {
@@ -192,12 +192,12 @@ namespace ZService.Manager
             // patient who is also in the facility.
             var result = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
-            if (ScriptOnDemandHelper.HasFilter(filters, "patientId"))
+            if (ScriptOnDemandHelper.HasFilter(filters, ScriptOnDemandHelper.KeyPatientId))
             {
-                result.Add(ScriptOnDemandHelper.Get(filters, "patientId").Trim());
+                result.Add(ScriptOnDemandHelper.Get(filters, ScriptOnDemandHelper.KeyPatientId).Trim());
             }
 
-            if (ScriptOnDemandHelper.HasFilter(filters, "patientCode"))
+            if (ScriptOnDemandHelper.HasFilter(filters, ScriptOnDemandHelper.KeyPatientCode))
             {
                 foreach (var clientNo in ScriptOnDemandHelper.ParsePatientCodes(filters))
                 {
@@ -210,9 +210,9 @@ namespace ZService.Manager
                 }
             }
 
-            if (ScriptOnDemandHelper.HasFilter(filters, "facilityCode"))
+            if (ScriptOnDemandHelper.HasFilter(filters, ScriptOnDemandHelper.KeyFacilityCode))
             {
-                foreach (var clientId in GetPatientIdsByNursingHome(serviceURL, token, ScriptOnDemandHelper.Get(filters, "facilityCode").Trim()))
+                foreach (var clientId in GetPatientIdsByNursingHome(serviceURL, token, ScriptOnDemandHelper.Get(filters, ScriptOnDemandHelper.KeyFacilityCode).Trim()))
                 {
                     result.Add(clientId);
                 }

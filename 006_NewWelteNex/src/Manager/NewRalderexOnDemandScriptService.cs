@@ -51,13 +51,13 @@ namespace NewWelteNex.Manager
             {
                 // Read once up front and passed to Ok as 1 or 0, for both the script-number path
                 // and the patient path.
-                bool hasFacilityCode = ScriptOnDemandHelper.HasFilter(filters, "facilityCode");
+                bool hasFacilityCode = ScriptOnDemandHelper.HasFilter(filters, ScriptOnDemandHelper.KeyFacilityCode);
 
                 using (var scriptClient = CreateScriptClient(serverURL, userName, password))
                 {
                     // A script-number filter takes priority: patient and facility filters are then
                     // ignored and patients are derived from the returned scripts instead.
-                    if (ScriptOnDemandHelper.HasFilter(filters, "scriptNumber"))
+                    if (ScriptOnDemandHelper.HasFilter(filters, ScriptOnDemandHelper.KeyScriptNumber))
                     {
                         var scripts = FetchByScriptNumber(scriptClient, filters);
                         var patients = FetchPatientsForScripts(serverURL, userName, password, scripts);
@@ -194,7 +194,7 @@ namespace NewWelteNex.Manager
             // once.
             var codes = new HashSet<int>();
 
-            if (ScriptOnDemandHelper.HasFilter(filters, "patientCode"))
+            if (ScriptOnDemandHelper.HasFilter(filters, ScriptOnDemandHelper.KeyPatientCode))
             {
                 foreach (var code in ScriptOnDemandHelper.ParsePatientCodes(filters))
                 {
@@ -202,11 +202,11 @@ namespace NewWelteNex.Manager
                 }
             }
 
-            if (ScriptOnDemandHelper.HasFilter(filters, "facilityCode"))
+            if (ScriptOnDemandHelper.HasFilter(filters, ScriptOnDemandHelper.KeyFacilityCode))
             {
                 // The value is parsed with int.Parse, so a non-numeric facility code throws and
                 // ends up in the caller's catch.
-                var facilityCode = int.Parse(ScriptOnDemandHelper.Get(filters, "facilityCode").Trim());
+                var facilityCode = int.Parse(ScriptOnDemandHelper.Get(filters, ScriptOnDemandHelper.KeyFacilityCode).Trim());
                 var facilityCustomerCodes = SearchCustomerCodesByFacility(serverURL, userName, password, facilityCode);
                 foreach (var code in facilityCustomerCodes)
                 {
