@@ -65,7 +65,7 @@ namespace WelteNex.Manager
                 {
                     // Pads the prefix out to 10 characters with 'Z' so the end key covers every
                     // name starting with it. For example, "SMI" becomes "SMIZZZZZZZ".
-                    var stopStar = patnameToUpper.PadRight(10, 'Z');
+                    var nameKeyEnd = patnameToUpper.PadRight(10, 'Z');
                     req.KeyNumber = 2;
                     req.BeginKeyFields = new Field[]
                                   {
@@ -76,7 +76,7 @@ namespace WelteNex.Manager
                     req.EndKeyFields = new Field[]
                                   {
                                       new Field(){Name = "phcode", Value = ralderexBusinessCode},
-                                      new Field(){Name = "namekey", Value = stopStar},
+                                      new Field(){Name = "namekey", Value = nameKeyEnd},
                                       new Field(){Name = "namekey2", Value = "ZZZZZZZZZZ"},
                                   };
                 }
@@ -363,7 +363,7 @@ namespace WelteNex.Manager
                 return null;
             }
 
-            var ralderexPatient = new RalderexPatient()
+            return new RalderexPatient()
             {
                 PatientId = mUtils.ToInt(record, "cust_code"),
                 Type = mUtils.ToZ(notesfield_07, 0, 1),
@@ -389,8 +389,6 @@ namespace WelteNex.Manager
                 Status = mUtils.ToZ(notesfield_07, 0, 1) == "05" ? "X" : "A",
                 MedicareExpiry = mUtils.ToZ(notesfield_07, 25, 34),
             };
-
-            return ralderexPatient;
         }
 
         /// <summary>
@@ -410,7 +408,7 @@ namespace WelteNex.Manager
                 return null;
             }
 
-            var ralderexPatient = new RalderexPatient()
+            return new RalderexPatient()
             {
                 PatientId = mUtils.ToInt(record, "cust_code"),
                 Type = mUtils.ToZ(notesfield_07, 0, 1),
@@ -436,8 +434,6 @@ namespace WelteNex.Manager
                 Status = mUtils.ToZ(notesfield_07, 0, 1) == "05" ? "X" : "A",
                 MedicareExpiry = mUtils.ToZ(notesfield_07, 25, 34),
             };
-
-            return ralderexPatient;
         }
 
         /// <summary>
