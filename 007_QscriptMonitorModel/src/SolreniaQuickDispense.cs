@@ -54,8 +54,7 @@ namespace QscriptMonitor.Model
             // Data Source is the folder holding the DBF tables, so DORPTS resolves to DORPTS.DBF
             // under DoRptsPath.
             string connectionString = string.Format("Provider=vfpoledb;Data Source={0};Collating Sequence=machine;", path);
-            OleDbConnection connVFP = new OleDbConnection(connectionString);
-            return connVFP;
+            return new OleDbConnection(connectionString);
         }
 
         /// <summary>
