@@ -64,27 +64,27 @@ namespace NorviDor.DatabaseModels
                 // Counts, for each of the eight timeslots, the prescriptions with a positive dose
                 // there, and returns the largest count. Example: with doses in slot 1 for 3
                 // prescriptions and in slot 2 for 5, the result is 5.
-                int[] baby = new int[8];
-                foreach (Prescription ProTheOne in prescriptions)
+                int[] countPerSlot = new int[8];
+                foreach (Prescription p in prescriptions)
                 {
-                    if (ProTheOne.Dose1 > 0)
-                        baby[0]++;
-                    if (ProTheOne.Dose2 > 0)
-                        baby[1]++;
-                    if (ProTheOne.Dose3 > 0)
-                        baby[2]++;
-                    if (ProTheOne.Dose4 > 0)
-                        baby[3]++;
-                    if (ProTheOne.Dose5 > 0)
-                        baby[4]++;
-                    if (ProTheOne.Dose6 > 0)
-                        baby[5]++;
-                    if (ProTheOne.Dose7 > 0)
-                        baby[6]++;
-                    if (ProTheOne.Dose8 > 0)
-                        baby[7]++;
+                    if (p.Dose1 > 0)
+                        countPerSlot[0]++;
+                    if (p.Dose2 > 0)
+                        countPerSlot[1]++;
+                    if (p.Dose3 > 0)
+                        countPerSlot[2]++;
+                    if (p.Dose4 > 0)
+                        countPerSlot[3]++;
+                    if (p.Dose5 > 0)
+                        countPerSlot[4]++;
+                    if (p.Dose6 > 0)
+                        countPerSlot[5]++;
+                    if (p.Dose7 > 0)
+                        countPerSlot[6]++;
+                    if (p.Dose8 > 0)
+                        countPerSlot[7]++;
                 }
-                return Common.Extensions.MaxValue(baby);
+                return Common.Extensions.MaxValue(countPerSlot);
             }
         }
 
@@ -2004,36 +2004,36 @@ namespace NorviDor.DatabaseModels
                 }
             }
             
-            List<String> loneAlbany = new List<string>();
+            List<String> foundWarnings = new List<string>();
             foreach (Prescription p in this.prescriptions)
             {
                 // This uses hasExpiredOrCeased rather than the ToToday variant used elsewhere in
                 // this class.
                 if (!p.hasExpiredOrCeased)
                 {
-                    Drug som = Drug.FindByCodeCaching(p.DrugCode);
-                    if (som != null)
+                    Drug drug = Drug.FindByCodeCaching(p.DrugCode);
+                    if (drug != null)
                     {
-                        if (!string.IsNullOrWhiteSpace(som.Warning))
+                        if (!string.IsNullOrWhiteSpace(drug.Warning))
                         {
                             // Matching ignores case and looks for the text anywhere in the drug's
                             // warning. Each standard text is added to the list at most once.
-                            if (som.Warning.ToUpper().Contains("May cause drowsiness and increase effects of alcohol".ToUpper()) &&
-                                !loneAlbany.Contains("May cause drowsiness and increase effects of alcohol"))
+                            if (drug.Warning.ToUpper().Contains("May cause drowsiness and increase effects of alcohol".ToUpper()) &&
+                                !foundWarnings.Contains("May cause drowsiness and increase effects of alcohol"))
                             {
-                                loneAlbany.Add("May cause drowsiness and increase effects of alcohol");
+                                foundWarnings.Add("May cause drowsiness and increase effects of alcohol");
                             }
 
-                            if (som.Warning.ToUpper().Contains("This preparation is to aid sleep. Drowsiness may continue".ToUpper()) &&
-                                !loneAlbany.Contains("This preparation is to aid sleep. Drowsiness may continue"))
+                            if (drug.Warning.ToUpper().Contains("This preparation is to aid sleep. Drowsiness may continue".ToUpper()) &&
+                                !foundWarnings.Contains("This preparation is to aid sleep. Drowsiness may continue"))
                             {
-                                loneAlbany.Add("This preparation is to aid sleep. Drowsiness may continue");
+                                foundWarnings.Add("This preparation is to aid sleep. Drowsiness may continue");
                             }
 
-                            if (som.Warning.ToUpper().Contains("May affect alertness and/or co-ordination".ToUpper()) &&
-                                !loneAlbany.Contains("May affect alertness and/or co-ordination"))
+                            if (drug.Warning.ToUpper().Contains("May affect alertness and/or co-ordination".ToUpper()) &&
+                                !foundWarnings.Contains("May affect alertness and/or co-ordination"))
                             {
-                                loneAlbany.Add("May affect alertness and/or co-ordination");
+                                foundWarnings.Add("May affect alertness and/or co-ordination");
                             }
                         }
                     }
@@ -2042,23 +2042,23 @@ namespace NorviDor.DatabaseModels
 
             // If any shortcourse start date is after today, the alertness warning is added even
             // when no drug carries it.
-            if (isAllDrugStartDateInFuture() && !loneAlbany.Contains("May affect alertness and/or co-ordination"))
+            if (isAllDrugStartDateInFuture() && !foundWarnings.Contains("May affect alertness and/or co-ordination"))
             {
-                loneAlbany.Add("May affect alertness and/or co-ordination");
+                foundWarnings.Add("May affect alertness and/or co-ordination");
             }
 
-            if (loneAlbany.Count > 0)
+            if (foundWarnings.Count > 0)
             {
                 // Each count is 0 or 1 because duplicates are never added, so the max is 1. The
                 // loop therefore returns the first present text in the fixed priority order:
                 // alcohol, then sleep, then alertness.
-                int[] ordre = { loneAlbany.Where(x => x == "May cause drowsiness and increase effects of alcohol").Count(),
-                            loneAlbany.Where(x => x == "This preparation is to aid sleep. Drowsiness may continue").Count(),
-                            loneAlbany.Where(x => x == "May affect alertness and/or co-ordination").Count() };
-                int maxValue = ordre.Max();
+                int[] present = { foundWarnings.Where(x => x == "May cause drowsiness and increase effects of alcohol").Count(),
+                            foundWarnings.Where(x => x == "This preparation is to aid sleep. Drowsiness may continue").Count(),
+                            foundWarnings.Where(x => x == "May affect alertness and/or co-ordination").Count() };
+                int maxValue = present.Max();
                 for (int i = 0; i < 3; i++)
                 {
-                    if (ordre[i] == maxValue)
+                    if (present[i] == maxValue)
                     {
                         if (i == 0)
                             return "May cause drowsiness and increase effects of alcohol";
