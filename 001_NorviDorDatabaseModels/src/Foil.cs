@@ -2042,7 +2042,7 @@ namespace NorviDor.DatabaseModels
 
             // If any shortcourse start date is after today, the alertness warning is added even
             // when no drug carries it.
-            if (isAllDrugStartDateInFuture() && !foundWarnings.Contains("May affect alertness and/or co-ordination"))
+            if (isAnyShortcourseStartInFuture() && !foundWarnings.Contains("May affect alertness and/or co-ordination"))
             {
                 foundWarnings.Add("May affect alertness and/or co-ordination");
             }
@@ -2504,12 +2504,11 @@ namespace NorviDor.DatabaseModels
         /// We need to show the warning text "May affect alertness and/or co-ordination"
         /// </summary>
         /// <returns></returns>
-        private bool isAllDrugStartDateInFuture()
+        private bool isAnyShortcourseStartInFuture()
         {
             foreach (Prescription p in prescriptions)
             {
-                // Returns true as soon as any shortcourse start is after today, despite the method
-                // name.
+                // Returns true as soon as any shortcourse start is after today.
                 if (p.ShortcourseStart != null)
                 {
                     if(p.ShortcourseStart.Value.Date > DateTime.Now.Date)
