@@ -382,11 +382,11 @@ namespace NorviDor.DatabaseModels {
                 dr.ExternalCode = Utils.ToZ(row, "DRCODE");
                 dr.Lastname = Utils.ToZ(row, "DRSNAME");
                 dr.Firstname = Utils.ToZ(row, "DRFNAME");
-                string aStr = Utils.ToZ(row, "DRSTATE");
-                if (string.IsNullOrEmpty(aStr))
+                string state = Utils.ToZ(row, "DRSTATE");
+                if (string.IsNullOrEmpty(state))
                     dr.Address = string.Format("{0} {1} {2}", Utils.ToZ(row, "DRADDRESS"), Utils.ToZ(row, "DRSUBURB"), Utils.ToZ(row, "DRPOSTCODE")).Trim();
                 else
-                    dr.Address = string.Format("{0} {1} {2} {3}", Utils.ToZ(row, "DRADDRESS"), Utils.ToZ(row, "DRSUBURB"), aStr, Utils.ToZ(row, "DRPOSTCODE")).Trim();
+                    dr.Address = string.Format("{0} {1} {2} {3}", Utils.ToZ(row, "DRADDRESS"), Utils.ToZ(row, "DRSUBURB"), state, Utils.ToZ(row, "DRPOSTCODE")).Trim();
                 dr.Phone = Utils.ToZ(row, "DRPHONENO");
                 dr.Mobile = Utils.ToZ(row, "DRMOBILE");
                 dr.PBSApprovalNumber = Utils.ToZ(row, "DRPRESCNO");

@@ -1535,21 +1535,21 @@ namespace NorviDor.DatabaseModels
         public static Drug FindOrAddNewDrug(String code, String name, String genname, String strength = "", String colour = "", String shape = "", String marking = "", String warning = "")
         {
             // try to load the drug based on code first
-            Drug dug = FindByCodeCaching(code);
-            if (dug != null)
+            Drug drug = FindByCodeCaching(code);
+            if (drug != null)
             {
                 // A cached drug whose name or generic name differs from the caller's is not
                 // reused; a new drug with the same code is built and saved instead.
-                if (dug.Name != name || dug.Genname != genname)
+                if (drug.Name != name || drug.Genname != genname)
                 {
                     // invalid drug
-                    dug = null;
+                    drug = null;
                 }
             }
 
-            if (dug == null)
+            if (drug == null)
             {
-                dug = new Drug
+                drug = new Drug
                 {
                     Code = code,
                     Name = name,
@@ -1561,9 +1561,9 @@ namespace NorviDor.DatabaseModels
                     Description = string.Format("{0} {1} {2}", shape, colour, marking).Trim(),
                     Warning = warning
                 };
-                dug.SmartSave();
+                drug.SmartSave();
             }
-            return dug;
+            return drug;
         }
 
         public static List<Drug> FindDrugByListCodes(List<string> dCodes)

@@ -1325,9 +1325,9 @@ namespace NorviDor.DatabaseModels
             get {
                 // The drug table's value wins. The stored field is used only when the code is not
                 // found there.
-                Drug ur = Drug.FindByCodeCaching(drugCode);
-                if (ur == null) return doNotCrush;
-                return ur.DoNotCrush;
+                Drug drug = Drug.FindByCodeCaching(drugCode);
+                if (drug == null) return doNotCrush;
+                return drug.DoNotCrush;
             }
             set
             {
