@@ -142,7 +142,7 @@ namespace NorviDor.DatabaseModels
                         UserId = userId
                     };
 
-                    ((ActiveRecordBase)history).Save();
+                    history.Save();
 
                     UpdateQuantity(newQty);
 
@@ -196,7 +196,7 @@ namespace NorviDor.DatabaseModels
                         origStockHistory.DrugRankingLocation = this;
                         origStockHistory.RevertUserId = revertUserId;
                         origStockHistory.DateReverted = DateTime.Now;
-                        ((ActiveRecordBase)origStockHistory).Update();
+                        origStockHistory.Update();
 
                         UpdateQuantity(newQty);
 

@@ -238,7 +238,7 @@ namespace NorviDor.DatabaseModels
             DateTime pkStart = Utils.ToStartOfDay(PackingStartDate);
 
             PackingDateRange range = new PackingDateRange();
-            Reminder = ((TimeSpan)(today - pkStart)).Days % daysInCycle;
+            Reminder = (today - pkStart).Days % daysInCycle;
 
             if (isSachetOrder)
             {

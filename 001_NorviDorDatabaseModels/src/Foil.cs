@@ -1824,27 +1824,27 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         private static void SortPrescriptionTimeslot(KeyValuePair<string, string>[] orderMappings, Foil foil)
         {
-            foreach (var pres in foil.prescriptions)
+            foreach (Prescription pres in foil.prescriptions)
             {
                 //dont sort if PRN;
-                if (((Prescription)pres).IsPRN)
+                if (pres.IsPRN)
                     continue;
 
                 KeyValuePair<Int32, Double>[] doseValues = new KeyValuePair<int, double>[8];
-                doseValues[0] = new KeyValuePair<int, double>(1, ((Prescription)pres).Dose1);
-                doseValues[1] = new KeyValuePair<int, double>(2, ((Prescription)pres).Dose2);
-                doseValues[2] = new KeyValuePair<int, double>(3, ((Prescription)pres).Dose3);
-                doseValues[3] = new KeyValuePair<int, double>(4, ((Prescription)pres).Dose4);
-                doseValues[4] = new KeyValuePair<int, double>(5, ((Prescription)pres).Dose5);
-                doseValues[5] = new KeyValuePair<int, double>(6, ((Prescription)pres).Dose6);
-                doseValues[6] = new KeyValuePair<int, double>(7, ((Prescription)pres).Dose7);
-                doseValues[7] = new KeyValuePair<int, double>(8, ((Prescription)pres).Dose8);
-                var type = ((Prescription)pres).GetType();
+                doseValues[0] = new KeyValuePair<int, double>(1, pres.Dose1);
+                doseValues[1] = new KeyValuePair<int, double>(2, pres.Dose2);
+                doseValues[2] = new KeyValuePair<int, double>(3, pres.Dose3);
+                doseValues[3] = new KeyValuePair<int, double>(4, pres.Dose4);
+                doseValues[4] = new KeyValuePair<int, double>(5, pres.Dose5);
+                doseValues[5] = new KeyValuePair<int, double>(6, pres.Dose6);
+                doseValues[6] = new KeyValuePair<int, double>(7, pres.Dose7);
+                doseValues[7] = new KeyValuePair<int, double>(8, pres.Dose8);
+                var type = pres.GetType();
                 for (int i = 0; i < orderMappings.Length; i++)
                 {
                     // Shortcourse and Sinemet prescriptions keep their original timeslot and dose
                     // layout, so their doses are not moved with the sorted headings.
-                    if (((Prescription)pres).Shortcourse || ((Prescription)pres).Sinemet)
+                    if (pres.Shortcourse || pres.Sinemet)
                         continue;
 
                     // The key holds the heading's original slot, such as "Heading3" giving 3. This

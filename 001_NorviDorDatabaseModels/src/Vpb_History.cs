@@ -758,10 +758,10 @@ namespace NorviDor.DatabaseModels
             }
            
             SimpleQuery<object> query = new SimpleQuery<object>(typeof(VPB_History), sql, drugCode);
-            object rows = query.Execute();
+            object[] rows = query.Execute();
 
             // The query result is an array here, and any row at all means the pack already exists.
-            if (rows.GetType().IsArray && ((object[])rows).Length > 0)
+            if (rows.Length > 0)
                 result = true;
 
             return result;
@@ -855,9 +855,9 @@ namespace NorviDor.DatabaseModels
             "and p.TransactionDate >= '{1}' and p.DateReverted <= '1900-01-01' and p.TransType = 'PAK'", patientNumber, packStartDate.ToString("yyyy-MM-dd"));           
 
             SimpleQuery<object> query = new SimpleQuery<object>(typeof(VPB_History), sql);
-            object rows = query.Execute();
+            object[] rows = query.Execute();
 
-            if (rows.GetType().IsArray && ((object[])rows).Length > 0)
+            if (rows.Length > 0)
                 result = true;
 
             return result;
