@@ -2999,8 +2999,7 @@ namespace NorviDor.DatabaseModels
             String sql = @"select SUM(LEN(DOC_CONTENT)) as Length from PATIENT_DOCUMENT where PATIENT_ID = :ID";
             // Sums the stored document content length for this patient through native SQL, keyed
             // on the patient's id.
-            var total = session.CreateSQLQuery(sql).SetInt32("ID", this.Id).UniqueResult<long>();
-            return total;
+            return session.CreateSQLQuery(sql).SetInt32("ID", this.Id).UniqueResult<long>();
         }
 
         public static PatientData[] FindAllPatientData(bool showInactive, bool sortByRoom, string patName, int? facilityId, Guid pharmacyGuid, bool checkProfile, string sortValue = null, int? sortOrder = null)

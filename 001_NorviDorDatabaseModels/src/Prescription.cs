@@ -1533,17 +1533,15 @@ namespace NorviDor.DatabaseModels
 
         public static Prescription GetById(int id) {
             var session = Utils.GetCurrentSession();
-            var rec = session.Query<Prescription>()
+            return session.Query<Prescription>()
                         .Where(x => x.Id == id).FirstOrDefault();
-            return rec;
         }
 
         public static List<Prescription> FindByIds(List<int> ids)
         {
             var session = Utils.GetCurrentSession();
-            var rec = session.Query<Prescription>()
+            return session.Query<Prescription>()
                         .Where(x => ids.Contains(x.Id)).ToList();
-            return rec;
         }
 
         public static Prescription[] FindAll()

@@ -255,12 +255,11 @@ namespace NorviDor.DatabaseModels
         {
             // Both bounds compare on the date part of DateSent, so every order sent on the "to"
             // day is included whatever its time. Orders with a null or empty barcode are left out.
-            var result = (from x in Queryable
+            return (from x in Queryable
                           where x.Facility.Id == fac.Id
                           where x.DateSent.Date >= @from.Date && x.DateSent.Date <= to
                           where x.Barcode != null && x.Barcode.Length > 0
                           select x).ToList();
-            return result;
         }
 
         /// <summary>

@@ -57,12 +57,11 @@ namespace NorviDor.DatabaseModels
 
             // The period is inclusive at both ends, and ordering by Id descending stands in for
             // newest first because identity keys grow with insertion.
-            object result = FindAll(typeof(TrackerLog), new Order[] { Order.Desc("Id")} , new ICriterion[] 
+            return (TrackerLog[])FindAll(typeof(TrackerLog), new Order[] { Order.Desc("Id")} , new ICriterion[] 
             {
 		        Restrictions.Ge("Date", fromDate),
                 Restrictions.Le("Date", toDate)               
 	        });
-            return (TrackerLog[])result;
         }
         /// <summary>
         /// Logging Execution

@@ -95,16 +95,14 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static User[] ActivrUsers()
         {
-            object result = User.FindAll(typeof(User), new ICriterion[] { Restrictions.Eq("Status", true) });
-            return (User[])result;
+            return (User[])User.FindAll(typeof(User), new ICriterion[] { Restrictions.Eq("Status", true) });
         }
         /// <summary>
         /// This method returns a list of all the users
         /// </summary>
         public static User[] Users()
         {
-            object result = User.FindAll(typeof(User));
-            return (User[])result;
+            return (User[])User.FindAll(typeof(User));
         }
         /// <summary>
         /// Returns null when nothing matches; if duplicates exist for the pair, only the first
@@ -112,10 +110,9 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static User FindByUserName(string username, Guid pharmacyGuid)
         {
-            object result = User.FindFirst(typeof(User), Restrictions.And
+            return (User)User.FindFirst(typeof(User), Restrictions.And
                                                             (Restrictions.Eq("UserName", username),Restrictions.Eq("PharmacyGuid",pharmacyGuid) )
             );
-            return (User)result;
         }
         /// <summary>
         /// Returns a list of users that are similar to the username
@@ -133,8 +130,7 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static User FindByUserID(int id)
         {
-            object result = User.FindFirst(typeof(User), Restrictions.Eq("ID", id));
-            return (User)result;
+            return (User)User.FindFirst(typeof(User), Restrictions.Eq("ID", id));
         }
 
         /// <summary>
@@ -153,8 +149,7 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static User[] FindByRoleID(int id)
         {
-            object result = User.FindAll(typeof(User), Restrictions.Eq("Role.ID",id));
-            return (User[])result;
+            return (User[])User.FindAll(typeof(User), Restrictions.Eq("Role.ID",id));
         }
         /// <summary>
         /// Smart saving
