@@ -103,14 +103,10 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static bool IsExistingID (int id)
         {
-            var rs = false;
             var qtext = string.Format ("select p.Id from Direction p where p.Id = {0}", id);
             var q = new Castle.ActiveRecord.Queries.SimpleQuery<object> (typeof(Direction), qtext);
             var ls = q.Execute ();
-            if (ls.Length > 0) {
-                rs = true;
-            }
-            return rs;
+            return ls.Length > 0;
         }
     }
 }

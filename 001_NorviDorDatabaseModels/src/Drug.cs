@@ -1239,16 +1239,12 @@ namespace NorviDor.DatabaseModels
         /// <param name="id">check value for duplicate id</param>
         public static bool IsExistingID(int id)
         {
-            bool isExist = false;
             string sql = string.Format("select p.Id from Drug p where p.Id = {0}", id);
 
             SimpleQuery<object> q = new SimpleQuery<object>(typeof(Drug), sql);
             object[] exist = q.Execute();
 
-            if (exist.Length != 0)
-                isExist = true;
-
-            return isExist;
+            return exist.Length != 0;
         }
 
         /// <summary>

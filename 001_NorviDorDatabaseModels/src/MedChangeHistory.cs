@@ -313,16 +313,10 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         internal static bool IsExistingID(int id)
         {
-            bool isExisting = false;
             string sqlQuery = string.Format(@"select p.Id from MedChangeHistory p where p.Id = {0}", id);
             int checkExisting = new SimpleQuery<object>(typeof(MedChangeHistory), sqlQuery).Execute().Length;
 
-            if (checkExisting > 0)
-            {
-                isExisting = true;
-            }
-
-            return isExisting;
+            return checkExisting > 0;
         }
 
         /// <summary>
@@ -330,16 +324,10 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static bool IsExistingPatIdHasSwapped(int patId)
         {
-            bool isExisting = false;
             string sqlQuery = string.Format(@"select p.Id from MedChangeHistory p where p.PatientID = {0} and p.Comments like '%Drug swapped%' and p.State = 'U' ", patId);
             int checkExisting = new SimpleQuery<object>(typeof(MedChangeHistory), sqlQuery).Execute().Length;
 
-            if (checkExisting > 0)
-            {
-                isExisting = true;
-            }
-
-            return isExisting;
+            return checkExisting > 0;
         }
 
         /// <summary>

@@ -59,16 +59,10 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         internal static bool IsExistingID(int id)
         {
-            bool found = false;
             string hql = string.Format("select p.ID from PatientChangeLog p where p.ID = {0}", id);
 
             object[] ids = new Castle.ActiveRecord.Queries.SimpleQuery<object>(typeof(PatientChangeLog), hql).Execute();
-            if (ids.Length > 0)
-            {
-                found = true;
-            }
-
-            return found;
+            return ids.Length > 0;
         }
 
     }

@@ -363,16 +363,10 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static bool IsExistingID(int id)
         {
-            bool retVal = false;
             string sql = @"select p.ID from SachetOrder p where p.ID = ?";
             SimpleQuery<Object> q = new SimpleQuery<Object>(typeof(SachetOrder), sql, id);
             Object[] obj = q.Execute();
-            if (obj.Length > 0)
-            {
-                retVal = true;
-            }
-
-            return retVal;
+            return obj.Length > 0;
         }
 
         /// <summary>
@@ -380,16 +374,10 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static bool IsExistingBatchID(int id)
         {
-            bool retVal = false;
             string sql = @"select p.BatchID from SachetOrder p where p.BatchID = ?";
             SimpleQuery<Object> q = new SimpleQuery<Object>(typeof(SachetOrder), sql, id);
             Object[] obj = q.Execute();
-            if (obj.Length > 0)
-            {
-                retVal = true;
-            }
-
-            return retVal;
+            return obj.Length > 0;
         }
     }
 }

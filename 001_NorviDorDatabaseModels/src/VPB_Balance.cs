@@ -245,16 +245,10 @@ namespace NorviDor.DatabaseModels
 		/// <returns>True if a balance with this ID already exists in the database</returns>
 		public static bool IsExistingID(int id)
 		{
-			bool isExistingID = false;
-
 			string hql = string.Format("select p.Id from VPB_Balance p where p.Id = {0}", id);
 			SimpleQuery<object> q = new SimpleQuery<object>(typeof(VPB_Balance), hql);
 			object[] objs = q.Execute();
-            if (objs.Length > 0)
-            {
-                isExistingID = true;
-            }
-			return isExistingID;
+			return objs.Length > 0;
         }
 
 		/// <summary>

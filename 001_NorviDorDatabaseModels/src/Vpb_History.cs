@@ -743,7 +743,6 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static bool IsInHistory(int patientNumber, string drugCode, DateTime packStartDate, ref Int16 timeslot)
         {
-            bool result = false;
             string sql = "";
 
             if (timeslot == -1)
@@ -761,10 +760,7 @@ namespace NorviDor.DatabaseModels
             object[] rows = query.Execute();
 
             // The query result is an array here, and any row at all means the pack already exists.
-            if (rows.Length > 0)
-                result = true;
-
-            return result;
+            return rows.Length > 0;
         }
 
         /// <summary>
@@ -850,17 +846,13 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static bool IsInHistory(int patientNumber, DateTime packStartDate)
         {
-            bool result = false;
             string sql = string.Format(@"select p.Id from VPB_History p where p.PatientNumber = {0} " +
             "and p.TransactionDate >= '{1}' and p.DateReverted <= '1900-01-01' and p.TransType = 'PAK'", patientNumber, packStartDate.ToString("yyyy-MM-dd"));           
 
             SimpleQuery<object> query = new SimpleQuery<object>(typeof(VPB_History), sql);
             object[] rows = query.Execute();
 
-            if (rows.Length > 0)
-                result = true;
-
-            return result;
+            return rows.Length > 0;
         }
 
         /// <summary>
