@@ -1,4 +1,5 @@
 using System;
+using NorviDor.Tools;
 
 namespace NorviDor.DatabaseModels
 {
@@ -11,7 +12,7 @@ namespace NorviDor.DatabaseModels
         /// <summary>
         /// Dates with a year at or below this one are unset.
         /// </summary>
-        public const int NULL_YEAR = 1900;
+        public const int NULL_YEAR = Consts.NULL_YEAR;
 
         public enum Frequency
         {

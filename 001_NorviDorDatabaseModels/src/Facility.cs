@@ -1201,7 +1201,7 @@ namespace NorviDor.DatabaseModels
 
                 // A non-nullable date of 1900 or earlier means the sachet start date was never
                 // set.
-                if (PackingStartDate.Year <= 1900)
+                if (PackingStartDate.Year <= Consts.NULL_YEAR)
                 {
                     return null;
                 }

@@ -2333,7 +2333,7 @@ left join drug on drug.code = pre.drugcode where (select count(*) from drug wher
 
             if (stStartDate.HasValue )
             {
-                if (stStartDate.Value.Year > 1900 && stStartDate > printDate)
+                if (stStartDate.Value.Year > Consts.NULL_YEAR && stStartDate > printDate)
                     ret = true;
             }
 
@@ -2378,9 +2378,9 @@ left join drug on drug.code = pre.drugcode where (select count(*) from drug wher
             bool suspend = false;
             // The dates need a year above 1900 to count as set. The range is inclusive at both
             // ends. This line needs `foil` and `foil.Patient` to be non-null.
-            if (foil.Patient.SuspendPackingFromDate.Year > 1900)
+            if (foil.Patient.SuspendPackingFromDate.Year > Consts.NULL_YEAR)
             {
-                if (foil.Patient.SuspendPackingToDate.Year > 1900 &&
+                if (foil.Patient.SuspendPackingToDate.Year > Consts.NULL_YEAR &&
                     foil.Patient.SuspendPackingFromDate <= day && day <= foil.Patient.SuspendPackingToDate)
                 {
                     suspend = true;
@@ -2444,7 +2444,7 @@ left join drug on drug.code = pre.drugcode where (select count(*) from drug wher
             {
                 // A year of 1900 or less is treated as "no end date", for example the 1899-12-31
                 // value that StartMedication writes.
-                if (stEndDate.Value.Year > 1900)
+                if (stEndDate.Value.Year > Consts.NULL_YEAR)
                 {
                     // `day` is at midnight and the stored end date is not, so the end day itself
                     // still counts as a dose day.

@@ -229,12 +229,12 @@ namespace NorviDor.DatabaseModels
 
         public string Revert
         {
-            get { if (DateReverted.Year <= 1900) return "Revert"; else return "N/A"; }          
+            get { if (DateReverted.Year <= Consts.NULL_YEAR) return "Revert"; else return "N/A"; }          
         }
 
         public bool HasReverted
         {
-            get { return (DateReverted.Year > 1900); }
+            get { return (DateReverted.Year > Consts.NULL_YEAR); }
         }
 
         public bool IsImportedFromExcelOriCare
