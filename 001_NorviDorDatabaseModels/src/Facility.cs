@@ -32,7 +32,7 @@ namespace NorviDor.DatabaseModels
         private int _id = 0;
         private int startday = 0;
         private int hidestartday = 0;
-        private int forCommunity = 0;
+        private int forCommunity = Consts.FOR_COMMUNITY_PATIENT;
         private int manifest = 0;
         private string code = null;
         private string name = null;
@@ -66,7 +66,7 @@ namespace NorviDor.DatabaseModels
 
         public Facility()
         {
-            forCommunity = 0;
+            forCommunity = Consts.FOR_COMMUNITY_PATIENT;
             manifest = 0;
             RegularSendDay = 1;
             FirstDayToUse = 1;

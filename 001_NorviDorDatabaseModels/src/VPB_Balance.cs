@@ -415,11 +415,11 @@ namespace NorviDor.DatabaseModels
                 string key = $"-{item.PatientNumber}-{item.DrugCode}-";
                 double qty = hasSummedQuantityMonthlyPills[key];
                 double qtyWeekly = qty;
-                if (facility.PackingCycle == "F")
+                if (facility.PackingCycle == Facility.FORTNIGHTLY_PACKING_CYCLE)
                 {
                     qtyWeekly = qty / 2;
                 }
-                if (facility.PackingCycle == "M")
+                if (facility.PackingCycle == Facility.MONTHLY_PACKING_CYCLE)
                 {
                     qtyWeekly = qty / 4;
                 }

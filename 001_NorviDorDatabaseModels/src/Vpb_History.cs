@@ -426,7 +426,7 @@ namespace NorviDor.DatabaseModels
             }
             return (VPB_History[])VPB_History.FindAll(typeof(VPB_History),                                                   
                                                    Restrictions.And(
-                                                   Restrictions.Eq("TransType", "PAK"), Restrictions.And(Restrictions.In("PatientNumber", list), Restrictions.Between("TransactionDate", from, to))));
+                                                   Restrictions.Eq("TransType", Consts.VPB_PACKING), Restrictions.And(Restrictions.In("PatientNumber", list), Restrictions.Between("TransactionDate", from, to))));
         }
 
         /// <summary>
@@ -443,7 +443,7 @@ namespace NorviDor.DatabaseModels
             }
             return (VPB_History[])VPB_History.FindAll(typeof(VPB_History),
                                                    Restrictions.And(
-                                                   Restrictions.Eq("TransType", "PAK"), Restrictions.And(Restrictions.In("PatientNumber", list), Restrictions.Between("PackStartDate", from, to))));
+                                                   Restrictions.Eq("TransType", Consts.VPB_PACKING), Restrictions.And(Restrictions.In("PatientNumber", list), Restrictions.Between("PackStartDate", from, to))));
         }
 
         /// <summary>
