@@ -15,7 +15,6 @@ using NHibernate.Linq;
 using Castle.ActiveRecord.Queries;
 using System.Data;
 using Newtonsoft.Json;
-using ValueChecker;
 using System.Data.Common;
 using NorviDor.DatabaseModels.Caching;
 

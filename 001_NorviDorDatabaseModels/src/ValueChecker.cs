@@ -1,4 +1,0 @@
-// Drug.cs imports this namespace; nothing of it is used.
-namespace ValueChecker
-{
-}
