@@ -15,7 +15,6 @@ using NHibernate.Linq;
 using Castle.ActiveRecord.Queries;
 using System.Data;
 using Newtonsoft.Json;
-using ValueChecker;
 using System.Data.Common;
 using NorviDor.DatabaseModels.Caching;
 
@@ -1239,16 +1238,12 @@ namespace NorviDor.DatabaseModels
         /// <param name="id">check value for duplicate id</param>
         public static bool IsExistingID(int id)
         {
-            bool isExist = false;
             string sql = string.Format("select p.Id from Drug p where p.Id = {0}", id);
 
             SimpleQuery<object> q = new SimpleQuery<object>(typeof(Drug), sql);
             object[] exist = q.Execute();
 
-            if (exist.Length != 0)
-                isExist = true;
-
-            return isExist;
+            return exist.Length != 0;
         }
 
         /// <summary>
@@ -1535,21 +1530,21 @@ namespace NorviDor.DatabaseModels
         public static Drug FindOrAddNewDrug(String code, String name, String genname, String strength = "", String colour = "", String shape = "", String marking = "", String warning = "")
         {
             // try to load the drug based on code first
-            Drug dug = FindByCodeCaching(code);
-            if (dug != null)
+            Drug drug = FindByCodeCaching(code);
+            if (drug != null)
             {
                 // A cached drug whose name or generic name differs from the caller's is not
                 // reused; a new drug with the same code is built and saved instead.
-                if (dug.Name != name || dug.Genname != genname)
+                if (drug.Name != name || drug.Genname != genname)
                 {
                     // invalid drug
-                    dug = null;
+                    drug = null;
                 }
             }
 
-            if (dug == null)
+            if (drug == null)
             {
-                dug = new Drug
+                drug = new Drug
                 {
                     Code = code,
                     Name = name,
@@ -1561,9 +1556,9 @@ namespace NorviDor.DatabaseModels
                     Description = string.Format("{0} {1} {2}", shape, colour, marking).Trim(),
                     Warning = warning
                 };
-                dug.SmartSave();
+                drug.SmartSave();
             }
-            return dug;
+            return drug;
         }
 
         public static List<Drug> FindDrugByListCodes(List<string> dCodes)

@@ -255,12 +255,11 @@ namespace NorviDor.DatabaseModels
         {
             // Both bounds compare on the date part of DateSent, so every order sent on the "to"
             // day is included whatever its time. Orders with a null or empty barcode are left out.
-            var result = (from x in Queryable
+            return (from x in Queryable
                           where x.Facility.Id == fac.Id
                           where x.DateSent.Date >= @from.Date && x.DateSent.Date <= to
                           where x.Barcode != null && x.Barcode.Length > 0
                           select x).ToList();
-            return result;
         }
 
         /// <summary>
@@ -364,16 +363,10 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static bool IsExistingID(int id)
         {
-            bool retVal = false;
             string sql = @"select p.ID from SachetOrder p where p.ID = ?";
             SimpleQuery<Object> q = new SimpleQuery<Object>(typeof(SachetOrder), sql, id);
             Object[] obj = q.Execute();
-            if (obj.Length > 0)
-            {
-                retVal = true;
-            }
-
-            return retVal;
+            return obj.Length > 0;
         }
 
         /// <summary>
@@ -381,16 +374,10 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static bool IsExistingBatchID(int id)
         {
-            bool retVal = false;
             string sql = @"select p.BatchID from SachetOrder p where p.BatchID = ?";
             SimpleQuery<Object> q = new SimpleQuery<Object>(typeof(SachetOrder), sql, id);
             Object[] obj = q.Execute();
-            if (obj.Length > 0)
-            {
-                retVal = true;
-            }
-
-            return retVal;
+            return obj.Length > 0;
         }
     }
 }

@@ -245,16 +245,10 @@ namespace NorviDor.DatabaseModels
 		/// <returns>True if a balance with this ID already exists in the database</returns>
 		public static bool IsExistingID(int id)
 		{
-			bool isExistingID = false;
-
 			string hql = string.Format("select p.Id from VPB_Balance p where p.Id = {0}", id);
 			SimpleQuery<object> q = new SimpleQuery<object>(typeof(VPB_Balance), hql);
 			object[] objs = q.Execute();
-            if (objs.Length > 0)
-            {
-                isExistingID = true;
-            }
-			return isExistingID;
+			return objs.Length > 0;
         }
 
 		/// <summary>
@@ -421,11 +415,11 @@ namespace NorviDor.DatabaseModels
                 string key = $"-{item.PatientNumber}-{item.DrugCode}-";
                 double qty = hasSummedQuantityMonthlyPills[key];
                 double qtyWeekly = qty;
-                if (facility.PackingCycle == "F")
+                if (facility.PackingCycle == Facility.FORTNIGHTLY_PACKING_CYCLE)
                 {
                     qtyWeekly = qty / 2;
                 }
-                if (facility.PackingCycle == "M")
+                if (facility.PackingCycle == Facility.MONTHLY_PACKING_CYCLE)
                 {
                     qtyWeekly = qty / 4;
                 }

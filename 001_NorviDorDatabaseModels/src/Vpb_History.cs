@@ -229,12 +229,12 @@ namespace NorviDor.DatabaseModels
 
         public string Revert
         {
-            get { if (DateReverted.Year <= 1900) return "Revert"; else return "N/A"; }          
+            get { if (DateReverted.Year <= Consts.NULL_YEAR) return "Revert"; else return "N/A"; }          
         }
 
         public bool HasReverted
         {
-            get { return (DateReverted.Year > 1900); }
+            get { return (DateReverted.Year > Consts.NULL_YEAR); }
         }
 
         public bool IsImportedFromExcelOriCare
@@ -426,7 +426,7 @@ namespace NorviDor.DatabaseModels
             }
             return (VPB_History[])VPB_History.FindAll(typeof(VPB_History),                                                   
                                                    Restrictions.And(
-                                                   Restrictions.Eq("TransType", "PAK"), Restrictions.And(Restrictions.In("PatientNumber", list), Restrictions.Between("TransactionDate", from, to))));
+                                                   Restrictions.Eq("TransType", Consts.VPB_PACKING), Restrictions.And(Restrictions.In("PatientNumber", list), Restrictions.Between("TransactionDate", from, to))));
         }
 
         /// <summary>
@@ -443,7 +443,7 @@ namespace NorviDor.DatabaseModels
             }
             return (VPB_History[])VPB_History.FindAll(typeof(VPB_History),
                                                    Restrictions.And(
-                                                   Restrictions.Eq("TransType", "PAK"), Restrictions.And(Restrictions.In("PatientNumber", list), Restrictions.Between("PackStartDate", from, to))));
+                                                   Restrictions.Eq("TransType", Consts.VPB_PACKING), Restrictions.And(Restrictions.In("PatientNumber", list), Restrictions.Between("PackStartDate", from, to))));
         }
 
         /// <summary>
@@ -743,7 +743,6 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static bool IsInHistory(int patientNumber, string drugCode, DateTime packStartDate, ref Int16 timeslot)
         {
-            bool result = false;
             string sql = "";
 
             if (timeslot == -1)
@@ -758,13 +757,10 @@ namespace NorviDor.DatabaseModels
             }
            
             SimpleQuery<object> query = new SimpleQuery<object>(typeof(VPB_History), sql, drugCode);
-            object rows = query.Execute();
+            object[] rows = query.Execute();
 
             // The query result is an array here, and any row at all means the pack already exists.
-            if (rows.GetType().IsArray && ((object[])rows).Length > 0)
-                result = true;
-
-            return result;
+            return rows.Length > 0;
         }
 
         /// <summary>
@@ -850,17 +846,13 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public static bool IsInHistory(int patientNumber, DateTime packStartDate)
         {
-            bool result = false;
             string sql = string.Format(@"select p.Id from VPB_History p where p.PatientNumber = {0} " +
             "and p.TransactionDate >= '{1}' and p.DateReverted <= '1900-01-01' and p.TransType = 'PAK'", patientNumber, packStartDate.ToString("yyyy-MM-dd"));           
 
             SimpleQuery<object> query = new SimpleQuery<object>(typeof(VPB_History), sql);
-            object rows = query.Execute();
+            object[] rows = query.Execute();
 
-            if (rows.GetType().IsArray && ((object[])rows).Length > 0)
-                result = true;
-
-            return result;
+            return rows.Length > 0;
         }
 
         /// <summary>
