@@ -1161,7 +1161,7 @@ namespace NorviDor.DatabaseModels
                     return _blisterNextPackCycle;
 
                 // Years of 1900 or earlier are taken as "no date set".
-                if (BlisterPackingStartDate.HasValue && BlisterPackingStartDate.Value.Year > 1900)
+                if (BlisterPackingStartDate.HasValue && BlisterPackingStartDate.Value.Year > Consts.NULL_YEAR)
                 {
                     if(string.IsNullOrEmpty(BlisterPackingCycle))
                         return null;

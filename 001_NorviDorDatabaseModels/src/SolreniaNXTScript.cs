@@ -296,8 +296,7 @@ namespace NorviDor.DatabaseModels
         {
             // PatientId is stored as Int64, so the int argument is widened to match the property
             // type the criterion compares against.
-            SolreniaNXTScript[] arrScript = (SolreniaNXTScript[])FindAll(typeof(SolreniaNXTScript), Restrictions.And(Restrictions.Eq("PatientId", (Int64)patientId), Restrictions.Eq("ScriptNumber", scriptNumber)));
-            return arrScript;
+            return (SolreniaNXTScript[])FindAll(typeof(SolreniaNXTScript), Restrictions.And(Restrictions.Eq("PatientId", (Int64)patientId), Restrictions.Eq("ScriptNumber", scriptNumber)));
 
         }
 

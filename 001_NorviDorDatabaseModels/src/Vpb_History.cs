@@ -474,15 +474,11 @@ namespace NorviDor.DatabaseModels
 
         public static bool IsExistingID(int id)
         {
-            bool result = false;
-
             string sql = string.Format("select p.Id from VPB_History p where p.Id = {0}", id);
             SimpleQuery<object> query = new SimpleQuery<object>(typeof(VPB_History), sql);
             object[] rows = query.Execute();
 
-            if (rows.Length > 0) result = true;
-
-            return result;
+            return rows.Length > 0;
         }
 
         public static VPB_History[] HistoriesByFacility(int facilityId, string drugCode)
@@ -795,7 +791,7 @@ namespace NorviDor.DatabaseModels
             SimpleQuery<object[]> query = new SimpleQuery<object[]>(typeof(VPB_History), sql, drugCode, packType);
             object[][] rows = query.Execute();
 
-            if (rows.GetType().IsArray && rows.Length > 0)
+            if (rows.Length > 0)
             {
                 isManually = Utils.ToBool(rows[0][1]);
                 result = true;
@@ -831,7 +827,7 @@ namespace NorviDor.DatabaseModels
             SimpleQuery<object[]> query = new SimpleQuery<object[]>(typeof(VPB_History), sql, drugCode, packType);
             object[][] rows = query.Execute();
 
-            if (rows.GetType().IsArray && rows.Length > 0)
+            if (rows.Length > 0)
             {
                 isManually = Utils.ToBool(rows[0][1]);
                 result = true;
