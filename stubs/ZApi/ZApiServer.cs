@@ -1,5 +1,5 @@
 // Stand-in for the Z dispensing system's REST API (login, batch dispensing, clients, doctors,
-// scripts, stock), as called by 003_ZServiceManager. It serves over HttpListener on 127.0.0.1 the
+// scripts, stock), as called by ZServiceManager. It serves over HttpListener on 127.0.0.1 the
 // records of a JSON data file it is given, filtering them by the query each call sends.
 using System;
 using System.Collections.Generic;

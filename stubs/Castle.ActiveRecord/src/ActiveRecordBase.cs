@@ -1,4 +1,4 @@
-// Stand-in replacement for Castle ActiveRecord, written from the callers in 001_NorviDorDatabaseModels:
+// Stand-in replacement for Castle ActiveRecord, written from the callers in NorviDor.DatabaseModels:
 // the entity base classes with the static finders and instance persistence calls the models use.
 // Every call runs in a session from the holder (the scope's session inside a SessionScope).
 namespace Castle.ActiveRecord

@@ -1,4 +1,4 @@
-// Stand-in replacement for Castle ActiveRecord, written from the callers in 001_NorviDorDatabaseModels:
+// Stand-in replacement for Castle ActiveRecord, written from the callers in NorviDor.DatabaseModels:
 // LINQ access to the entities through NHibernate's LINQ provider.
 namespace Castle.ActiveRecord.Framework
 {

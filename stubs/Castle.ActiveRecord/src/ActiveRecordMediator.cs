@@ -1,4 +1,4 @@
-// Stand-in replacement for Castle ActiveRecord, written from the callers in 001_NorviDorDatabaseModels:
+// Stand-in replacement for Castle ActiveRecord, written from the callers in NorviDor.DatabaseModels:
 // the mediator calls the models make besides their base classes.
 namespace Castle.ActiveRecord
 {

@@ -1,4 +1,4 @@
-// Stand-in replacement for Castle ActiveRecord, written from the callers in 001_NorviDorDatabaseModels:
+// Stand-in replacement for Castle ActiveRecord, written from the callers in NorviDor.DatabaseModels:
 // the start-up the caller runs once. It maps the [ActiveRecord] classes to NHibernate (hbm XML from
 // the attributes, see HbmGenerator), adds the assemblies' own hbm.xml resources, builds the session
 // factory and can create the schema.

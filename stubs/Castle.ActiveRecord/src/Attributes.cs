@@ -1,4 +1,4 @@
-// Stand-in replacement for Castle ActiveRecord, written from the callers in 001_NorviDorDatabaseModels:
+// Stand-in replacement for Castle ActiveRecord, written from the callers in NorviDor.DatabaseModels:
 // the mapping attributes and their enums, with only the arguments the models use. ActiveRecordStarter
 // turns them into NHibernate hbm mappings.
 namespace Castle.ActiveRecord

@@ -1,4 +1,4 @@
-// Stand-in replacement for Castle ActiveRecord, written from the callers in 001_NorviDorDatabaseModels:
+// Stand-in replacement for Castle ActiveRecord, written from the callers in NorviDor.DatabaseModels:
 // turns the mapping attributes of a class into an NHibernate hbm XML document. Defaults: classes and
 // collections not lazy, tables and columns named after classes and properties, collections as bags,
 // DateTime without milliseconds.

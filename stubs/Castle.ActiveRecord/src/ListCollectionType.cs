@@ -1,4 +1,4 @@
-// Stand-in replacement for Castle ActiveRecord, written from the callers in 001_NorviDorDatabaseModels:
+// Stand-in replacement for Castle ActiveRecord, written from the callers in NorviDor.DatabaseModels:
 // lets NHibernate keep a bag in a non-generic IList property (the models fill such properties with an
 // ArrayList), which NHibernate's own bag type only takes as IList<T>.
 namespace Castle.ActiveRecord

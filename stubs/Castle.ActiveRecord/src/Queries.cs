@@ -1,4 +1,4 @@
-// Stand-in replacement for Castle ActiveRecord, written from the callers in 001_NorviDorDatabaseModels:
+// Stand-in replacement for Castle ActiveRecord, written from the callers in NorviDor.DatabaseModels:
 // HQL queries with positional ('?') and named parameters, run in a session of the holder.
 namespace Castle.ActiveRecord.Queries
 {

@@ -1,4 +1,4 @@
-// Stand-in replacement for Castle ActiveRecord, written from the callers in 001_NorviDorDatabaseModels:
+// Stand-in replacement for Castle ActiveRecord, written from the callers in NorviDor.DatabaseModels:
 // the holder of the one NHibernate session factory, handing out the current scope's session or a
 // fresh one.
 namespace Castle.ActiveRecord.Framework

@@ -1,4 +1,4 @@
-// Stand-in replacement for Castle ActiveRecord, written from the callers in 001_NorviDorDatabaseModels:
+// Stand-in replacement for Castle ActiveRecord, written from the callers in NorviDor.DatabaseModels:
 // SessionScope and TransactionScope, one NHibernate session (and transaction) per thread while a scope
 // is open. Scopes opened inside another scope share the outermost scope's session.
 namespace Castle.ActiveRecord
