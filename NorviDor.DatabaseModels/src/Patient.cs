@@ -189,17 +189,17 @@ namespace NorviDor.DatabaseModels
             get
             {
                 bool result = false;
-                doNotCrashMeds.Clear();
+                doNotCrushMeds.Clear();
 
                 // Each read rescans every foil and gathers every do-not-crush drug name into
-                // doNotCrashMeds afresh. The setter's stored value is never consulted here.
+                // doNotCrushMeds afresh. The setter's stored value is never consulted here.
                 foreach (Foil foil in foils)
                 {
                     foreach (Prescription p in foil.Prescriptions)
                         if (p.DoNotCrush == 1)
                         {
                             result = true;
-                            doNotCrashMeds.AppendLine(p.zDrugName3);
+                            doNotCrushMeds.AppendLine(p.zDrugName3);
                         }
                 }
 
@@ -211,7 +211,7 @@ namespace NorviDor.DatabaseModels
             }
         }
 
-        private StringBuilder doNotCrashMeds;
+        private StringBuilder doNotCrushMeds;
 
         [JsonIgnore]
         public string DoNotCrushMedications
@@ -220,7 +220,7 @@ namespace NorviDor.DatabaseModels
             {
                 // Returns whatever HasNotToBeCrushedMed has gathered so far. It is empty until
                 // that getter has run at least once for this instance.
-                return doNotCrashMeds.ToString();
+                return doNotCrushMeds.ToString();
             }
         }
 
@@ -239,7 +239,7 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public Patient()
         {
-            doNotCrashMeds = new StringBuilder();
+            doNotCrushMeds = new StringBuilder();
             // New patients start active.
             status = true;
             heading1 = "Morning";

@@ -156,7 +156,7 @@ namespace ZService.Manager
         /// Posts the batch as JSON and returns the raw response body. Any exception is logged and
         /// an empty string is returned, so callers cannot tell a failure from an empty reply.
         /// </summary>
-        private static string SendBatchDispensing(string serviceURL, string token, DoseAdminAidRequest rquest)
+        private static string SendBatchDispensing(string serviceURL, string token, DoseAdminAidRequest request)
         {
             string json = "";
             try
@@ -168,7 +168,7 @@ namespace ZService.Manager
                         httpClient.DefaultRequestHeaders.Clear();
                         httpClient.DefaultRequestHeaders.Add("Authorization", "Bearer " + token);
                     }
-                    string data = JsonConvert.SerializeObject(rquest);
+                    string data = JsonConvert.SerializeObject(request);
 
                     byte[] byteData = Encoding.UTF8.GetBytes(data);
 
