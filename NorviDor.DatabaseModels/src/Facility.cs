@@ -240,14 +240,11 @@ namespace NorviDor.DatabaseModels
             PackingDateRange range = new PackingDateRange();
             Reminder = (today - pkStart).Days % daysInCycle;
 
-            if (isSachetOrder)
+            if (isSachetOrder && SachetNextPackCycle.HasValue)
             {
-                if (SachetNextPackCycle.HasValue)
-                {
-                    PotentialStartDate = SachetNextPackCycle.Value;
-                }
+                PotentialStartDate = SachetNextPackCycle.Value;
             }
-            else if (NextPackCycle.HasValue)
+            else if (!isSachetOrder && NextPackCycle.HasValue)
             {
                 PotentialStartDate = NextPackCycle.Value;
             }
@@ -696,21 +693,20 @@ namespace NorviDor.DatabaseModels
         
         public static FacilityData[] FindAllFacilityData()
         {
-            // The column order here must match the indexes read in the loop below. Code, Name and
-            // DispenseCode are read without a null check.
+            // The column order here must match the indexes read in the loop below.
             var objArr = new SimpleQuery<object[]>(typeof(Facility), "select f.Id,f.Code,f.Name,f.Address,f.Suburb, f.Frequency, f.PharmacyGuid, f.DispenseCode, f.AutoImportPatientsScripts, f.PackType from Facility f ").Execute();
             List<FacilityData> facData = new List<FacilityData>();
             foreach (object[] arr in objArr)
             {
                 FacilityData fd = new FacilityData();
                 fd.ID = (int)arr[0];
-                fd.Code = arr[1].ToString();
-                fd.Name = arr[2].ToString();
+                fd.Code = arr[1].ToZ();
+                fd.Name = arr[2].ToZ();
                 fd.Address = (arr[3] != null ? arr[3].ToString() : string.Empty);
                 fd.Suburb = (arr[4] != null ? arr[4].ToString() : string.Empty);
                 fd.Freq = (arr[5] != null? _freq(arr[5].ToString()): "");
                 fd.PharmacyGuid = arr[6].ToGuid();
-                fd.DispenseCode = arr[7].ToString();
+                fd.DispenseCode = arr[7].ToZ();
                 fd.AutoImportPatientsScripts = arr[8].ToBool();
                 fd.PackType = arr[9].ToZ();
                 facData.Add(fd);
@@ -1168,8 +1164,8 @@ namespace NorviDor.DatabaseModels
 
                     DateTime PackStartDate = Utils.ToStartOfDay(BlisterPackingStartDate.Value);
                     // Steps forward whole cycles until the date reaches today or later, so a start
-                    // date of today is returned unchanged. An unknown cycle code would never
-                    // advance the date; only W, F and M step it.
+                    // date of today is returned unchanged. Only W, F and M step it; an unknown
+                    // cycle code gives no date.
                     while (PackStartDate.Date < DateTime.Now.Date)
                     {
                         switch (BlisterPackingCycle)
@@ -1183,6 +1179,8 @@ namespace NorviDor.DatabaseModels
                             case MONTHLY_PACKING_CYCLE:
                                 PackStartDate = PackStartDate.AddDays(28);
                                 break;
+                            default:
+                                return null;
                         }
                     }
                     _blisterNextPackCycle = PackStartDate;
@@ -1211,8 +1209,7 @@ namespace NorviDor.DatabaseModels
 
                 DateTime PackStartDate = Utils.ToStartOfDay(PackingStartDate);
                 // Same stepping as the blister date, but driven by PackingCycle and
-                // PackingStartDate. Any code other than W, F or M leaves the date where it is, so
-                // the loop does not end.
+                // PackingStartDate. Any code other than W, F or M gives no date.
                 while (PackStartDate.Date < DateTime.Now.Date)
                 {
                     switch (PackingCycle)
@@ -1226,6 +1223,8 @@ namespace NorviDor.DatabaseModels
                         case MONTHLY_PACKING_CYCLE:
                             PackStartDate = PackStartDate.AddDays(28);
                             break;
+                        default:
+                            return null;
                     }
                 }
                 _sachetNextPackCycle = PackStartDate;

@@ -26,14 +26,17 @@ namespace Backend.Tests.Models
             elms.SetPackTypeSachet();
             var pines = new Facility { Code = "SCH-PIN", Name = "Pines", Frequency = "RWU", BlisterPackingStartDate = today.AddDays(-1),
                 PackingCycle = "W", PackingStartDate = today.AddDays(-14) };
+            var willows = new Facility { Name = "Willows", PackingStartDate = today.AddDays(-3) };
             int oaksId = oaks.SmartSave();
             elms.SmartSave();
             pines.SmartSave();
+            willows.SmartSave();
 
             Assert.Equal("Elms", Assert.Single(Facility.FindByDispenseCode("SCH-E1")).Name);
             Assert.Equal(oaksId, Assert.Single(Facility.FindByCode("SCH-OAK")).Id);
             Assert.Equal(new[] { "SCH-ELM", "SCH-OAK" }, Facility.FindFacilityByPharmacy(Pharmacy).Select(f => f.Code).OrderBy(c => c));
             Assert.Equal(new[] { "SCH-E1", "SCH-OAK", "SCH-PIN" }, Facility.FindAllFacilityData().Select(f => f.DispenseCode).Intersect(new[] { "SCH-E1", "SCH-OAK", "SCH-PIN" }).OrderBy(c => c));
+            Assert.Equal("", Facility.FindAllFacilityData().Single(f => f.ID == willows.Id).DispenseCode);
             Assert.Equal(Consts.TAG_MYPAK_PERF_FORTNIGHTLY, Facility.GetFacilityDataList().Single(f => f.Code == "SCH-OAK").Freq);
 
             Facility loaded = Facility.FindById(oaksId);
@@ -52,6 +55,11 @@ namespace Backend.Tests.Models
             Assert.True(any.IsAnyPackType && any.IsUnitDose);
             Assert.Null(any.BlisterNextPackCycle);
             Assert.Equal(today, any.NextPackCycle);
+
+            Assert.Equal(today.AddDays(4), willows.CalculateDateRange(today, 7, true).FromDate);
+            var unknownCycle = new Facility { PackingCycle = "X", PackingStartDate = today.AddDays(-3), BlisterPackingCycle = "X", BlisterPackingStartDate = today.AddDays(-3) };
+            Assert.Null(unknownCycle.SachetNextPackCycle);
+            Assert.Null(unknownCycle.BlisterNextPackCycle);
         }
     }
 }
