@@ -182,15 +182,10 @@ namespace NorviDor.DatabaseModels
                         if (origStockHistory.DateReverted != null)
                             throw new Exception("Stock history with Id: " + historyId + " has already been reverted");
 
-                        // A negative adjustment is clamped to 0 here and saved in that form by
-                        // Update, so reverting a removal leaves the balance unchanged.
-                        if (origStockHistory.AdjustmentValue < 0)
-                            origStockHistory.AdjustmentValue = 0;
-
                         double qtyBalance = StockLevelHistory.TotalBalanceChanged(this.DrugRankingId);
 
                         // For example, a balance of 20 when reverting an adjustment of +5 gives
-                        // 15.
+                        // 15, and reverting a removal of -3 gives 23.
                         double newQty = qtyBalance - origStockHistory.AdjustmentValue;
 
                         origStockHistory.DrugRankingLocation = this;

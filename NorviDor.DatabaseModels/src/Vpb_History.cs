@@ -467,8 +467,7 @@ namespace NorviDor.DatabaseModels
             }
             catch
             {
-                
-                return this.SmartSave();
+                throw;
             }
         }
 

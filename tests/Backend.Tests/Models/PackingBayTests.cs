@@ -69,6 +69,9 @@ namespace Backend.Tests.Models
             shelf.CreateStockHistory(2, "delivery", "IN", user);
             Assert.ThrowsAny<Exception>(() => shelf.RevertStockHistory(wrong.StockHistoryId + 100, user));
             Assert.ThrowsAny<Exception>(() => shelf.RevertStockHistory(wrong.StockHistoryId, user));
+            StockLevelHistory breakage = shelf.CreateStockHistory(-3, "breakage", "OUT", user);
+            shelf.RevertStockHistory(breakage.StockHistoryId, user);
+            Assert.Equal(-3, StockLevelHistory.GetById(breakage.StockHistoryId).AdjustmentValue);
 
             DrugRankingLocation found = DrugRankingLocation.GetRankingLocationByDrugCode(7, "S1");
             Assert.Equal(12, found.Quantity);

@@ -100,6 +100,8 @@ namespace Backend.Tests.Models
             Assert.True(copy.IsUnitDose);
             Assert.Equal(packed.PackEndDateOnWeek, copy.PackEndDateOnWeek);
             Assert.Equal("VPB-ASP2", copy.DrugScannedSameGenericAsThePackedOne);
+            copy.Note = new string('n', 600);
+            Assert.ThrowsAny<Exception>(() => copy.SmartSave());
         }
     }
 }
