@@ -2977,9 +2977,11 @@ namespace NorviDor.DatabaseModels
 
         public static List<Patient> FindByIds(List<int> listIds)
         {
-            // The using block disposes the session when it finishes, so Foils are fetched eagerly
-            // before the list is returned. A null or empty id list returns every patient.
-            using (var session = Utils.GetCurrentSession())
+            // The session is released when it finishes (inside a scope it is the scope's and stays
+            // open), so Foils are fetched eagerly before the list is returned. A null or empty id
+            // list returns every patient.
+            var session = Utils.GetCurrentSession();
+            try
             {
                 var tmpquery = session.Query<Patient>();
                 if (listIds != null && listIds.Count > 0)
@@ -2987,6 +2989,10 @@ namespace NorviDor.DatabaseModels
                     tmpquery = tmpquery.Where(p => listIds.Contains(p.Id));
                 }
                 return tmpquery.Fetch(p => p.Foils).ToList();
+            }
+            finally
+            {
+                ActiveRecordMediator.GetSessionFactoryHolder().ReleaseSession(session);
             }
         }
 

@@ -617,11 +617,16 @@ namespace NorviDor.DatabaseModels
 
 		public static List<ScriptTracking> FindByIds(List<int> ids)
 		{
-			// The session is disposed on leaving, so the results are fully loaded by ToList before
-			// that.
-			using (ISession session = Utils.GetCurrentSession())
+			// The session is released on leaving (inside a scope it is the scope's and stays open),
+			// so the results are fully loaded by ToList before that.
+			ISession session = Utils.GetCurrentSession();
+			try
 			{
 				return session.Query<ScriptTracking>().Where(x => ids.Contains(x.ID)).ToList();
+			}
+			finally
+			{
+				ActiveRecordMediator.GetSessionFactoryHolder().ReleaseSession(session);
 			}
 		}
 

@@ -99,6 +99,11 @@ namespace Backend.Tests.Models
             Assert.Equal(bob.Id, Assert.Single(Patient.FindAllUnmatchedMM(rose)).Id);
             Assert.Equal(2, Patient.FindPatientByFacility(rose).Count);
             Assert.Equal(new[] { ann.Id, cai.Id }, Patient.FindByIds(new List<int> { ann.Id, cai.Id }).Select(p => p.Id).OrderBy(i => i));
+            using (new SessionScope())
+            {
+                Assert.Single(Patient.FindByIds(new List<int> { ann.Id }));
+                Assert.Equal("Smith", Patient.FindById(ann.Id).Lastname);
+            }
         }
 
         [Fact]

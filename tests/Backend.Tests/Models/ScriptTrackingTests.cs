@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Castle.ActiveRecord;
 using NorviDor.DatabaseModels;
 using NorviDor.Tools;
 using Xunit;
@@ -45,6 +46,11 @@ namespace Backend.Tests.Models
             Assert.Equal(1002, ScriptTracking.GetPatientLastScript(pat.Id));
             Assert.Equal(2, ScriptTracking.FindByDateRangeForST(day, day.AddDays(1)).Length);
             Assert.Single(ScriptTracking.FindByIds(new List<int> { amox.ID, amox.ID + 1000 }));
+            using (new SessionScope())
+            {
+                Assert.Single(ScriptTracking.FindByIds(new List<int> { amox.ID }));
+                Assert.Equal(30, ScriptTracking.FindByScriptNumber(1001).Quantity);
+            }
             Assert.Null(ScriptTracking.LastScript(day));
             Assert.True(ScriptTracking.IsExistingID(amox.ID));
         }
