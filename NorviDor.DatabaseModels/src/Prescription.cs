@@ -224,11 +224,12 @@ namespace NorviDor.DatabaseModels
                     return null;
                 }
                 // The image is decoded once and kept in _DrugPhoto, so later reads skip the
-                // lookup.
+                // lookup. It is read from the start of the stream, which stays open for the
+                // image's lifetime.
                 MemoryStream memStr = new MemoryStream();
                 memStr.Write(d.Image, 0, d.Image.Length);
+                memStr.Position = 0;
                 _DrugPhoto = Image.FromStream(memStr);
-                memStr.Dispose();
                 return _DrugPhoto;
             }
             set
@@ -658,6 +659,13 @@ namespace NorviDor.DatabaseModels
             p.FreqXWeek = this.FreqXWeek;
             p.Unit = this.Unit;
             p.Notes = this.Notes;
+            p.Methotrexate = this.Methotrexate;
+            p.LastUpdate = this.LastUpdate;
+            p.Indication = this.Indication;
+            p.SwappedBalance = this.SwappedBalance;
+            p.Swapped = this.Swapped;
+            p.NrmcScript = this.NrmcScript;
+            p.EmmaExternalProfileId = this.EmmaExternalProfileId;
             return p;
         }
 

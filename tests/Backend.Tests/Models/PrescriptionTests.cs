@@ -62,7 +62,8 @@ namespace Backend.Tests.Models
             var p = new Prescription
             {
                 Foil = foil, DrugCode = "MTX", Freq = "EVERY_X_WEEKS", FreqXWeek = 2,
-                ShortcourseStart = start, ShortcourseEnd = start.AddDays(60)
+                ShortcourseStart = start, ShortcourseEnd = start.AddDays(60),
+                Methotrexate = 1, Indication = "psoriasis", Swapped = true, NrmcScript = true
             };
 
             Assert.True(p.IsOnThisDay(start.AddDays(14)));
@@ -75,6 +76,7 @@ namespace Backend.Tests.Models
             Prescription copy = p.Clone();
             Assert.Equal("Every 2 weeks", copy.FrequencyDescription);
             Assert.False(copy.HasPackDay(start.AddDays(7), start.AddDays(14)));
+            Assert.Equal(new object[] { (short)1, "psoriasis", true, true }, new object[] { copy.Methotrexate, copy.Indication, copy.Swapped, copy.NrmcScript });
             Assert.False(p.hasExpiredOrCeasedOnThisDay(start.AddDays(60)));
             Assert.True(p.hasExpiredOrCeasedOnThisDay(start.AddDays(61)));
             Assert.True(p.hasExpiredOrCeasedOnThisDay(start.AddDays(-1)));
