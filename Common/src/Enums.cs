@@ -149,6 +149,7 @@ namespace Common
         IMAGE = 13,
         VARBINARY = 14,
         TEXT = 15,
+        BIGINT = 16,
     }
 
     public enum TaskStatus

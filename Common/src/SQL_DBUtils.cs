@@ -23,7 +23,7 @@ public class SQL_DBUtils
     // See http://msdn.microsoft.com/en-us/library/ms173773.aspx
     static readonly string[] TypeWithoutSize =
         new[] {
-           "int", "smallint", "bit", "tinyint",
+           "int", "bigint", "smallint", "bit", "tinyint",
            "float", "timestamp", "image", "datetime", "date", "text"                 
         };
 
@@ -359,9 +359,10 @@ public class SQL_DBUtils
         switch (fbType)
         {
             case FBDataType.INTEGER:
-            case FBDataType.INT64:
             case FBDataType.LONG:
                 sqlType = SQLDataType.INT; break;
+            case FBDataType.INT64:
+                sqlType = SQLDataType.BIGINT; break;
             case FBDataType.SMALLINT:
             case FBDataType.SHORT:
                 sqlType = SQLDataType.SMALLINT; break;

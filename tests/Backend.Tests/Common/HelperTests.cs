@@ -77,9 +77,11 @@ namespace Backend.Tests.Common
                 table.Columns.Add(column);
             table.Rows.Add("ORDERED", "DATE", "4", "0", "");
             table.Rows.Add("CODE", "CHAR", "10", "1", "");
+            table.Rows.Add("SERIAL", "INT64", "8", "1", "");
             string sql = SQL_DBUtils.GenCreateTableQuery(new List<DataCell>(), "ORDERS", table, null);
             Assert.StartsWith("CREATE TABLE ORDERS (ORDERED date ,", sql.Replace("  ", " "));
             Assert.Contains("CODE char(10) NOT NULL", sql);
+            Assert.Contains("SERIAL bigint NOT NULL", sql);
         }
     }
 }
