@@ -289,8 +289,7 @@ namespace Dispensing.Helper
                     drug.GenericCode = CommUtils.ToZ(r, "generic_code");
                     drug.Form = CommUtils.ToZ(r, "formulation");
                     drug.AUSTR = CommUtils.ToZ(r, "austr");
-                    // Strength is not read back from the cache, so a drug served from here has no
-                    // Strength even though addDrugToLocalDatabase stores it.
+                    drug.Strength = CommUtils.ToZ(r, "strength");
                     drug.PackSize = CommUtils.ToI(r, "pack_size");
                     drug.AltName = CommUtils.ToZ(r, "alt_name");
                     drug.Schedule = CommUtils.ToZ(r, "schedule");

@@ -816,12 +816,12 @@ namespace NorviDor.DatabaseModels
             else if (timeslot == -1) //caters for regular prescription
             {
                 sql = string.Format(@"select p.Id, p.Manually from VPB_History p where p.PatientNumber = {0} and p.DrugCode = ? 
-            and ((p.TransactionDate = '{1}' and p.TransactionDate < '{2}') or (CONVERT(DATE, p.PackStartDate) <= '{1}' and p.PackEndDateOnWeek > '{1}')) and PackType = ? and p.DateReverted <= '1900-01-01' and p.PrescriptionId = {3}", patientNumber, packStartDate.ToString("yyyy-MM-dd"), packStartDate.AddDays(week * 7).ToString("yyyy-MM-dd"), prescriptionId);
+            and ((p.TransactionDate >= '{1}' and p.TransactionDate < '{2}') or (CONVERT(DATE, p.PackStartDate) <= '{1}' and p.PackEndDateOnWeek > '{1}')) and PackType = ? and p.DateReverted <= '1900-01-01' and p.PrescriptionId = {3}", patientNumber, packStartDate.ToString("yyyy-MM-dd"), packStartDate.AddDays(week * 7).ToString("yyyy-MM-dd"), prescriptionId);
             }
             else
             {
                 sql = string.Format(@"select p.Id, p.Manually from VPB_History p where p.PatientNumber = {0} and p.DrugCode = ? 
-            and ((p.TransactionDate = '{1}' and p.TransactionDate < '{2}') or (CONVERT(DATE, p.PackStartDate) <= '{1}' and p.PackEndDateOnWeek > '{1}')) and PackType = ? and p.DateReverted <= '1900-01-01' and p.Timeslot = {3} and p.PrescriptionId = {4}", patientNumber, packStartDate.ToString("yyyy-MM-dd"), packStartDate.AddDays(week * 7).ToString("yyyy-MM-dd"), timeslot + 1, prescriptionId);
+            and ((p.TransactionDate >= '{1}' and p.TransactionDate < '{2}') or (CONVERT(DATE, p.PackStartDate) <= '{1}' and p.PackEndDateOnWeek > '{1}')) and PackType = ? and p.DateReverted <= '1900-01-01' and p.Timeslot = {3} and p.PrescriptionId = {4}", patientNumber, packStartDate.ToString("yyyy-MM-dd"), packStartDate.AddDays(week * 7).ToString("yyyy-MM-dd"), timeslot + 1, prescriptionId);
             }
             SimpleQuery<object[]> query = new SimpleQuery<object[]>(typeof(VPB_History), sql, drugCode, packType);
             object[][] rows = query.Execute();

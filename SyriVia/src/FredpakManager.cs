@@ -88,11 +88,11 @@ namespace SyriVia
             // Existing rows are deleted first so the insert below rebuilds the whole list. A
             // failure partway leaves the patient with only part of the list.
             this.removePatientMedicationProfiles(patient);
+            // Reference numbers run on across the patient's profiles, so each is unique within
+            // the patient, for example 1, 2 and then 3, 4.
+            int refNo = 1;
             foreach (hdPatientProfile profile in patient.PatientProfiles)
             {
-                // Reference numbers restart at 1 for each profile. A patient with two profiles
-                // therefore gets duplicate numbers, for example 1, 2 and then 1, 2 again.
-                int refNo = 1;
                 foreach (hdMedication med in profile.Medications)
                 {
                     dbSOLRENIA.medRow m = solreniaDs.med.NewmedRow();
