@@ -1122,11 +1122,10 @@ namespace NorviDor.DatabaseModels
             List<FacilityData> facDataList = new List<FacilityData>();
             foreach(Facility fac in facArr)
             {
-                // Every loaded facility's Frequency is overwritten with the mapped code. The
-                // entities belong to the session, so a later flush could write that mapped value
-                // to the database.
-                fac.Frequency = fac.GetFrequency();
-                FacilityData fd = new FacilityData(fac);                
+                // The list shows the mapped code; the loaded facility keeps its own Frequency, so
+                // a later flush of the session does not write the mapped value to the database.
+                FacilityData fd = new FacilityData(fac);
+                fd.Freq = _freq(fac.GetFrequency());
                 facDataList.Add(fd);
             }
             return facDataList.ToArray();

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Castle.ActiveRecord;
 using NorviDor.DatabaseModels;
 using NorviDor.Tools;
 using Xunit;
@@ -37,7 +38,9 @@ namespace Backend.Tests.Models
             Assert.Equal(new[] { "SCH-ELM", "SCH-OAK" }, Facility.FindFacilityByPharmacy(Pharmacy).Select(f => f.Code).OrderBy(c => c));
             Assert.Equal(new[] { "SCH-E1", "SCH-OAK", "SCH-PIN" }, Facility.FindAllFacilityData().Select(f => f.DispenseCode).Intersect(new[] { "SCH-E1", "SCH-OAK", "SCH-PIN" }).OrderBy(c => c));
             Assert.Equal("", Facility.FindAllFacilityData().Single(f => f.ID == willows.Id).DispenseCode);
-            Assert.Equal(Consts.TAG_MYPAK_PERF_FORTNIGHTLY, Facility.GetFacilityDataList().Single(f => f.Code == "SCH-OAK").Freq);
+            using (new SessionScope())
+                Assert.Equal(Consts.TAG_MYPAK_PERF_FORTNIGHTLY, Facility.GetFacilityDataList().Single(f => f.Code == "SCH-OAK").Freq);
+            Assert.Equal("APAF", Facility.FindById(oaksId).Frequency);
 
             Facility loaded = Facility.FindById(oaksId);
             Assert.True(loaded.IsBlister && loaded.IsFortnightly && loaded.IsAlpaca);
