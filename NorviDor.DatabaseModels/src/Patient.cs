@@ -1238,7 +1238,7 @@ namespace NorviDor.DatabaseModels
         {
             string hql = "select p.Id,p.Firstname,p.Lastname,p.Facility.Name, p.DateImported, p.DAAFunding "
                 + " from Patient p  where p.Status = 1 "
-                + " and ((p.DateImported >  '" + fromDate.ToString("yyyy-MM-dd") + "' and p.DateImported < '" + toDate.ToString("yyyy-MM-dd") + "') or p.DateImported is null) order by p.DateImported ";
+                + " and ((p.DateImported >  '" + fromDate.ToString("yyyy-MM-dd") + "' and p.DateImported < '" + toDate.AddDays(1).ToString("yyyy-MM-dd") + "') or p.DateImported is null) order by p.DateImported ";
 
 
             object[][] data = new SimpleQuery<object[]>(typeof(Patient), hql).Execute();

@@ -115,7 +115,7 @@ namespace Backend.Tests.Models
             ann.Room = "12";
             ann.Doctor = doctor;
             ann.Doctor3 = doctor;
-            ann.DateImported = new DateTime(2024, 3, 5);
+            ann.DateImported = new DateTime(2024, 3, 5, 14, 0, 0);
             ann.SmartSave();
             Patient bob = NewPatient("Bob", "Smithers", rose, active: false);
             Patient cai = NewPatient("Cai", "Jones", rose);
@@ -151,6 +151,8 @@ namespace Backend.Tests.Models
             Assert.Equal(new[] { "Brown", "Smith" }, Patient.FindDoctorPatients(false, doctor.Id, false).Select(p => p.LastName));
             Assert.Equal("Smith", Assert.Single(Patient.FindDoctor3Patients(false, doctor.Id, false)).LastName);
             Assert.Equal("Smith", Patient.FindPatientsImported(new DateTime(2024, 3, 1), new DateTime(2024, 3, 9)).First(p => p.Id == ann.Id).LastName);
+            // The last day of the range counts whole.
+            Assert.Contains(Patient.FindPatientsImported(new DateTime(2024, 3, 1), new DateTime(2024, 3, 5)), p => p.Id == ann.Id);
             PatientData onDrug = Assert.Single(Patient.FindPatientsOnThisDrugForMYDA(rose.Id, "m2pan", false, true));
             Assert.Equal(ann.Id, onDrug.Id);
             Assert.Equal("Take M2PAN", onDrug.Telephone);
