@@ -452,23 +452,16 @@ namespace NorviDor.DatabaseModels
         /// </summary>
         public int SmartSave()
         {
-            try
+            if (Id == 0)
             {
-                if (Id == 0)
-                {
-                    this.Id = KeyKeeper.GetNextID(Consts.KEY_VPB_HISTORY);
-                    this.CreateAndFlush();
-                }
-                else
-                {
-                    this.UpdateAndFlush();
-                }
-                return this.Id;
+                this.Id = KeyKeeper.GetNextID(Consts.KEY_VPB_HISTORY);
+                this.CreateAndFlush();
             }
-            catch
+            else
             {
-                throw;
+                this.UpdateAndFlush();
             }
+            return this.Id;
         }
 
         public static bool IsExistingID(int id)
